@@ -2,6 +2,7 @@ using Snow;
 using Snow.Core;
 using UnityEngine;
 using Foot;
+using Constants = Foot.Constants;
 using Object = Snow.Core.Object;
 
 /// <summary>

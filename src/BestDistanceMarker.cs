@@ -1,4 +1,5 @@
 using Foot;
+using Constants = Foot.Constants;
 using Snow.Core;
 using Snow.Game;
 using TMPro;

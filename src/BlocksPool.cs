@@ -1,5 +1,4 @@
 using Snow.Core;
-using Snow.Core.Configs;
 using System.Collections.Generic;
 using UnityEngine;
 

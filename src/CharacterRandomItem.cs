@@ -2,9 +2,9 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Snow.Core;
-using Snow.Views;
 using Gartafen;
 using Foot;
+using Constants = Foot.Constants;
 using Foot.Virtuals;
 
 /// <summary>

@@ -9,6 +9,7 @@ public class InternetChecker : MonoBehaviour
     /// Result of the last check; false until a check succeeds.
     /// </summary>
     public static bool hasInternet = false;
+    public static string Url = "http://google.com";
 
     public static void Start()
     {
@@ -20,7 +21,7 @@ public class InternetChecker : MonoBehaviour
         string html = string.Empty;
         // Reads at most the first 80 characters; any exception during the request yields an empty
         // string.
-        HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://google.com");
+        HttpWebRequest req = (HttpWebRequest)WebRequest.Create(Url);
         try
         {
             using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())

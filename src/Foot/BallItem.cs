@@ -82,7 +82,7 @@ namespace Foot
 				else {
 					transform.getParent<HomeUI>().ShowHome ();
 				}
-				Sound.Play (_selectSound , volume : 1);
+				Sound.Play (_selectSound , vol : 1);
 
 			}
 			else

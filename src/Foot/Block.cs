@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 namespace Foot
 {
-    public class Block : Snow.Core.Object {
+    public class Block : global::Snow.Core.Object {
         [SerializeField]
         private BlockType _blockType;
         [SerializeField]

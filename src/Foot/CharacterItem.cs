@@ -2,7 +2,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Snow.Core;
-using Snow.Views;
 using Gartafen;
 using Gartafen.Services;
 using Foot.Virtuals;
@@ -13,7 +12,7 @@ namespace Foot
 	/// One tile in the character list; bind it with SetCharacter before it is enabled, since the
 	/// view reads the character's icon, id and cost.
 	/// </summary>
-	public class CharacterItem : Snow.Core.Object
+	public class CharacterItem : global::Snow.Core.Object
 	{
 		[SerializeField]
 		private AudioClip _selectSound;

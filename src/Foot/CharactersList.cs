@@ -5,7 +5,7 @@ using Foot.Virtuals;
 
 namespace Foot
 {
-	public class CharactersList : Snow.Core.Object
+	public class CharactersList : global::Snow.Core.Object
 	{
 		[SerializeField]
 		private CharacterItem _prefab;

@@ -3,14 +3,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Foot.Virtuals;
 using Snow.Core;
-using Snow.Views;
 using Gartafen;
 using Gartafen.Services;
 using Snow.Services;
 
 namespace Foot
 {
-	public class CustomizeUI : Snow.Core.Object
+	public class CustomizeUI : global::Snow.Core.Object
 	{
 		[Header("Sounds")]
 		[SerializeField]
@@ -149,19 +148,19 @@ namespace Foot
 			// unlocks logs the 4-character event first, and lower ones only on later updates.
 			if (characterCount >= 9 && !PlayerPrefs.HasKey("Unlocked8character")) {
 				PlayerPrefs.SetInt ("Unlocked8character", 1);
-				Snow.Services.Analytics.Log ("Unlocked 8 character");
+				global::Snow.Services.Analytics.Log ("Unlocked 8 character");
 			}else if (characterCount >= 5 && !PlayerPrefs.HasKey("Unlocked4character")) {
 				PlayerPrefs.SetInt ("Unlocked4character", 1);
-				Snow.Services.Analytics.Log ("Unlocked 4 character");
+				global::Snow.Services.Analytics.Log ("Unlocked 4 character");
 			} else if (characterCount >= 4 && !PlayerPrefs.HasKey("Unlocked3character")) {
 				PlayerPrefs.SetInt ("Unlocked3character", 1);
-				Snow.Services.Analytics.Log ("Unlocked 3 character");
+				global::Snow.Services.Analytics.Log ("Unlocked 3 character");
 			} else if (characterCount >= 3 && !PlayerPrefs.HasKey("Unlocked2character")) {
 				PlayerPrefs.SetInt ("Unlocked2character", 1);
-				Snow.Services.Analytics.Log ("Unlocked 2 character");
+				global::Snow.Services.Analytics.Log ("Unlocked 2 character");
 			} else if (characterCount >= 2 && !PlayerPrefs.HasKey("Unlocked1character")) {
 				PlayerPrefs.SetInt ("Unlocked1character", 1);
-				Snow.Services.Analytics.Log ("Unlocked 1 character (In addition to the default one)");
+				global::Snow.Services.Analytics.Log ("Unlocked 1 character (In addition to the default one)");
 			} 
 		}
 	}

@@ -19,7 +19,7 @@ namespace Foot {
     /// Runs before default scripts so instance is set before others read it in Awake.
     /// </summary>
     [DefaultExecutionOrder(-100)]
-    public class FootGame : Snow.Game.Game {
+    public class FootGame : global::Snow.Game.Game {
         public event Act<int> OnLevelUp = delegate { };
 
         public static System.Action OnClaimFreeUpgrade;
@@ -31,6 +31,7 @@ namespace Foot {
         private FootApp _footApp;
         protected override void Awake() {
             base.Awake();
+            this.AddComponent(new global::Snow.GameHooks.SessionBanner()).Enable();
             instance = this;
 
             _footApp = app as FootApp;
@@ -38,7 +39,7 @@ namespace Foot {
                 session.OnFinish += CheckLevelUp;
             };
 
-            Snow.Services.Ads.Video.OnReward += OnVideoReward;
+            global::Snow.Services.Ads.Video.OnReward += OnVideoReward;
         }
 
         private bool started;
@@ -128,7 +129,7 @@ namespace Foot {
         }
 
 
-        private void CheckLevelUp(Snow.Core.Map sessionInstance) {
+        private void CheckLevelUp(global::Snow.Core.Map sessionInstance) {
             var currentLevel = (int) app.stats.get(Constants.Stats.Level, 1);
             var footLevels = Virtuals.get<FootLevels>()[0];
             Debug.Log(footLevels == null);
@@ -233,7 +234,7 @@ namespace Foot {
 
         public bool FreeUpgradeAvailable {
             get {
-                if (Snow.Services.Ads.Video.Available) {
+                if (global::Snow.Services.Ads.Video.Available) {
                     var lastClaim = app.saveFile.getValue(LastFreeUpgradeClaimTime, 0L);
 
                     // With no saved claim the time is 0 ticks, so the wait is long over and a free
@@ -254,7 +255,7 @@ namespace Foot {
         public void ClaimFreeUpgrade() {
             if (FreeUpgradeAvailable) {
                 // The upgrade itself is given in OnVideoReward when the ad pays out, not here.
-                Snow.Services.Ads.Video.Show("video_free_upgrade");
+                global::Snow.Services.Ads.Video.Show("video_free_upgrade");
             }
         }
 

@@ -4,7 +4,6 @@ using Snow.Core;
 using Foot;
 using DG.Tweening;
 using UnityEngine.Events;
-using VacuumShaders.CurvedWorld;
 using TMPro;
 using UnityEngine.UI;
 using Snow.Services;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Snow.Core;
-using Snow.Views;
 using Snow.Utils;
 using DG.Tweening;
 using Gartafen;
@@ -12,7 +11,7 @@ using Foot.Virtuals;
 
 namespace Foot
 {
-	public class HeaderUI : Snow.Core.Object
+	public class HeaderUI : global::Snow.Core.Object
 	{
 		[Header("Sounds")]
 		[SerializeField]

@@ -4,7 +4,7 @@ using Snow.Core;
 
 namespace Foot
 {
-	public class LevelView : Snow.Core.Object
+	public class LevelView : global::Snow.Core.Object
 	{
 		[SerializeField]
 		private Text _levelText;

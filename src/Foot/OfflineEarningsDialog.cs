@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using Snow.Core;
 using Snow.Utils;
-using Snow.Views;
 using Snow.Services;
 using Snow.Services.Ads;
 
@@ -14,7 +13,7 @@ namespace Foot
 	/// Slides in showing the stored offline earnings; the player collects them once, either plain
 	/// or doubled after a rewarded video.
 	/// </summary>
-	public class OfflineEarningsDialog : Snow.Core.Object
+	public class OfflineEarningsDialog : global::Snow.Core.Object
 	{
 		[Header("Sounds")]
 		[SerializeField]

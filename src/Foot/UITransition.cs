@@ -20,6 +20,8 @@ namespace Foot
 		/// </summary>
 		void OnEnable()
         {
+			_rect = GetComponent<RectTransform>();
+			_image = GetComponent<Image>();
 			Enter();
         }
 
@@ -40,8 +42,7 @@ namespace Foot
 
             _image.color = new Color(_image.color.r, _image.color.g, _image.color.b, 0f);
 
-            // DOFade takes an alpha from 0 to 1; 255 * 0.5 = 127.5 goes past that range.
-            _image.DOFade(255 * _backgroundFade, _animationDuration);
+            _image.DOFade(_backgroundFade, _animationDuration);
             _rect.DOAnchorMin(new Vector2(0f, 0.5f), _animationDuration);
             _rect.DOAnchorMax(new Vector2(1f, 0.5f), _animationDuration);
         }

@@ -25,7 +25,7 @@ namespace Snow.Utils
 		/// <summary>
 		/// The ticks are read as DateTime ticks. A time in the future gives a negative span.
 		/// </summary>
-		public static TimeSpan timeSince(long ticks)
+		public static TimeSpan timeSince(this long ticks)
 		{
 			return timeSince( new DateTime(ticks) );
 		}

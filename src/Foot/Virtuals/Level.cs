@@ -1,0 +1,10 @@
+using System;
+
+namespace Foot.Virtuals
+{
+	[Serializable]
+	public class Level
+	{
+		public float Distance;
+	}
+}

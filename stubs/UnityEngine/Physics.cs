@@ -1,0 +1,368 @@
+// Stand-in for UnityEngine's physics (Unity cannot be had here): Rigidbody, box and sphere colliders,
+// collision and trigger messages and ray casts, written from what the game's scripts call, not from
+// Unity's source. Just enough for a kicked ball to fly, bounce, roll to a stop and touch pickups.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+
+	public class Rigidbody : Component
+	{
+		public float mass = 1f;
+		public float drag;
+		public float angularDrag = 0.05f;
+		public bool isKinematic;
+		public bool useGravity = true;
+		public Vector3 velocity { get; set; }
+		public Vector3 angularVelocity { get; set; }
+
+		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += Change(force, mode);
+		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => angularVelocity += Change(torque, mode);
+
+		// Force acts for one fixed step; the inertia tensor is taken as 1.
+		Vector3 Change(Vector3 f, ForceMode mode)
+		{
+			if (isKinematic) return Vector3.zero;
+			switch (mode)
+			{
+				case ForceMode.Force: return f / mass * Time.fixedDeltaTime;
+				case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
+				case ForceMode.Impulse: return f / mass;
+				default: return f;
+			}
+		}
+	}
+
+	public class PhysicMaterial : Object
+	{
+		public float bounciness;
+		public float dynamicFriction = 0.6f;
+		public float staticFriction = 0.6f;
+	}
+
+	public abstract class Collider : Component
+	{
+		public bool isTrigger;
+		public bool enabled = true;
+		public PhysicMaterial sharedMaterial;
+		PhysicMaterial _material;
+
+		/// <summary>This collider's own copy of its material, made on first use.</summary>
+		public PhysicMaterial material
+		{
+			get
+			{
+				if (_material == null)
+				{
+					_material = new PhysicMaterial();
+					if (sharedMaterial != null)
+					{
+						_material.name = sharedMaterial.name + " (Instance)";
+						_material.bounciness = sharedMaterial.bounciness;
+						_material.dynamicFriction = sharedMaterial.dynamicFriction;
+						_material.staticFriction = sharedMaterial.staticFriction;
+					}
+					sharedMaterial = _material;
+				}
+				return _material;
+			}
+			set { _material = value; sharedMaterial = value; }
+		}
+
+		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+
+		/// <summary>World-space axis-aligned bounds.</summary>
+		public abstract Bounds bounds { get; }
+
+		internal float Bounciness => sharedMaterial != null ? sharedMaterial.bounciness : 0f;
+		internal abstract float SmallestExtent { get; }
+		internal abstract bool Raycast(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal);
+
+		internal static float MaxAbs(Vector3 v) => Math.Max(Math.Abs(v.x), Math.Max(Math.Abs(v.y), Math.Abs(v.z)));
+		internal static Vector3 Abs(Vector3 v) => new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f;
+
+		internal Vector3 WorldCenter => transform.TransformPoint(center);
+		internal float WorldRadius => radius * MaxAbs(transform.lossyScale);
+		public override Bounds bounds => new Bounds(WorldCenter, Vector3.one * (2 * WorldRadius));
+		internal override float SmallestExtent => WorldRadius;
+
+		internal override bool Raycast(Vector3 o, Vector3 d, out float t, out Vector3 n)
+		{
+			Vector3 c = WorldCenter, oc = o - c;
+			float r = WorldRadius, b = Vector3.Dot(oc, d), k = oc.sqrMagnitude - r * r, disc = b * b - k;
+			t = -b - (float)Math.Sqrt(Math.Max(disc, 0));
+			n = (o + d * t - c).normalized;
+			return k > 0 && disc >= 0 && t >= 0;
+		}
+	}
+
+	/// <summary>A box placed by its transform; rotated boxes are treated as their world axis-aligned bounds.</summary>
+	public class BoxCollider : Collider
+	{
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+
+		public override Bounds bounds
+		{
+			get
+			{
+				var t = transform;
+				var e = Abs(Vector3.Scale(size * 0.5f, t.lossyScale));
+				var q = t.rotation;
+				var w = Abs(q * Vector3.right) * e.x + Abs(q * Vector3.up) * e.y + Abs(q * Vector3.forward) * e.z;
+				return new Bounds(t.TransformPoint(center), w * 2f);
+			}
+		}
+
+		internal override float SmallestExtent
+		{
+			get { var e = bounds.extents; return Math.Min(e.x, Math.Min(e.y, e.z)); }
+		}
+
+		internal override bool Raycast(Vector3 o, Vector3 d, out float t, out Vector3 n)
+		{
+			var b = bounds;
+			Vector3 min = b.min, max = b.max;
+			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+			int axis = 0;
+			for (int i = 0; i < 3; i++)
+			{
+				float oi = Get(o, i), di = Get(d, i), lo = Get(min, i), hi = Get(max, i);
+				if (Math.Abs(di) < 1e-9f)
+				{
+					if (oi < lo || oi > hi) { t = 0; n = Vector3.zero; return false; }
+					continue;
+				}
+				float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
+				if (t1 > t2) (t1, t2) = (t2, t1);
+				if (t1 > tmin) { tmin = t1; axis = i; }
+				tmax = Math.Min(tmax, t2);
+			}
+			t = tmin;
+			n = Vector3.zero;
+			if (tmin > tmax || tmin < 0) return false; // missed, behind, or starting inside
+			n = Set(Vector3.zero, axis, Get(d, axis) > 0 ? -1 : 1);
+			return true;
+		}
+
+		internal static float Get(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
+		internal static Vector3 Set(Vector3 v, int i, float f) { if (i == 0) v.x = f; else if (i == 1) v.y = f; else v.z = f; return v; }
+	}
+
+	/// <summary>The other side of a contact.</summary>
+	public class Collision
+	{
+		public Collider collider { get; }
+		public Rigidbody rigidbody => collider.attachedRigidbody;
+		public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
+		public Transform transform => gameObject.transform;
+		public Vector3 relativeVelocity { get; }
+
+		internal Collision(Collider other, Vector3 relativeVelocity) { collider = other; this.relativeVelocity = relativeVelocity; }
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point;
+		public Vector3 normal;
+		public float distance;
+		public Collider collider;
+		public Transform transform => collider != null ? collider.transform : null;
+		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+	}
+
+	public static class Physics
+	{
+		static readonly Vector3 DefaultGravity = new Vector3(0, -9.81f, 0);
+		public static Vector3 gravity = DefaultGravity;
+
+		const float ContactTolerance = 0.01f; // a pair this close still counts as touching
+		const float BounceThreshold = 2f;     // slower approach speeds do not bounce
+		const float MaxAngularVelocity = 7f;  // rad/s
+
+		static HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
+
+		/// <summary>Drops the contact state (the host's Clear calls it) and restores gravity.</summary>
+		internal static void Reset()
+		{
+			_touching = new HashSet<(Collider, Collider)>();
+			gravity = DefaultGravity;
+		}
+
+		static List<Collider> LiveColliders() =>
+			GameObject.All.Where(g => g && g.activeInHierarchy)
+				.SelectMany(g => g.GetComponents<Collider>()).Where(c => c && c.enabled).ToList();
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
+		{
+			var hits = RaycastAll(origin, direction, maxDistance);
+			hitInfo = hits.Length > 0 ? hits[0] : default;
+			return hits.Length > 0;
+		}
+
+		/// <summary>Every collider the ray enters within maxDistance, nearest first; triggers included.</summary>
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity)
+		{
+			var d = direction.normalized;
+			var hits = new List<RaycastHit>();
+			if (d.sqrMagnitude == 0) return hits.ToArray();
+			foreach (var c in LiveColliders())
+				if (c.Raycast(origin, d, out float t, out Vector3 n) && t <= maxDistance)
+					hits.Add(new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c });
+			return hits.OrderBy(h => h.distance).ToArray();
+		}
+
+		/// <summary>One fixed step (the host calls it after each FixedUpdate): gravity, drag, motion, contacts.</summary>
+		internal static void Simulate(float dt)
+		{
+			var colliders = LiveColliders();
+			var owner = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+			var bodies = GameObject.All.Where(g => g && g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>())
+				.Where(b => b && !b.isKinematic).ToList();
+			var now = new HashSet<(Collider, Collider)>();
+			var messages = new List<Action>();
+
+			foreach (var body in bodies)
+			{
+				if (body.useGravity) body.velocity += gravity * dt;
+				body.velocity *= Math.Max(0f, 1f - body.drag * dt);
+				var w = body.angularVelocity * Math.Max(0f, 1f - body.angularDrag * dt);
+				if (w.magnitude > MaxAngularVelocity) w = w.normalized * MaxAngularVelocity;
+				body.angularVelocity = w;
+
+				var t = body.transform;
+				if (w.sqrMagnitude > 0) t.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * t.rotation;
+
+				var own = colliders.Where(c => owner[c] == body).ToList();
+				float extent = own.Count > 0 ? own.Min(c => c.SmallestExtent) : 0f;
+				int steps = extent > 0 ? (int)Math.Min(64, Math.Ceiling(body.velocity.magnitude * dt / (0.5f * extent))) : 1;
+				steps = Math.Max(1, steps);
+
+				for (int s = 0; s < steps; s++)
+				{
+					t.position += body.velocity * (dt / steps);
+					foreach (var a in own)
+						foreach (var b in colliders)
+						{
+							if (owner[b] == body || !Contact(a, b, out Vector3 normal, out float gap)) continue;
+							bool was = Touching(_touching, a, b) || Touching(now, a, b);
+							if (gap < 0 || (gap < ContactTolerance && was)) now.Add((a, b));
+							if (gap >= 0) continue;
+
+							bool trigger = a.isTrigger || b.isTrigger;
+							var other = owner[b];
+							var relative = body.velocity - (other != null ? other.velocity : Vector3.zero);
+							if (!trigger)
+							{
+								t.position += normal * -gap;
+								float vn = Vector3.Dot(body.velocity, normal);
+								if (vn < 0)
+									body.velocity -= normal * (vn * (1f + (-vn >= BounceThreshold ? a.Bounciness : 0f)));
+							}
+							if (was) continue;
+							Collider ca = a, cb = b;
+							if (trigger)
+								messages.Add(() => { Send(ca, owner[ca], "OnTriggerEnter", cb); Send(cb, owner[cb], "OnTriggerEnter", ca); });
+							else
+								messages.Add(() =>
+								{
+									Send(ca, owner[ca], "OnCollisionEnter", new Collision(cb, relative));
+									Send(cb, owner[cb], "OnCollisionEnter", new Collision(ca, -relative));
+								});
+						}
+				}
+			}
+
+			_touching = now;
+			foreach (var m in messages) m();
+		}
+
+		static bool Touching(HashSet<(Collider, Collider)> set, Collider a, Collider b) => set.Contains((a, b)) || set.Contains((b, a));
+
+		// To the collider's object and to its rigidbody's object, once each.
+		static void Send(Collider c, Rigidbody body, string message, object arg)
+		{
+			if (!c) return;
+			c.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+			if (body && body.gameObject != c.gameObject)
+				body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+		}
+
+		/// <summary>Separation of a from b (negative when overlapping) and the normal that pushes a out of b.</summary>
+		static bool Contact(Collider a, Collider b, out Vector3 normal, out float gap)
+		{
+			normal = Vector3.up;
+			gap = 0;
+			if (a is SphereCollider sa)
+			{
+				if (b is SphereCollider sb)
+				{
+					var d = sa.WorldCenter - sb.WorldCenter;
+					float dist = d.magnitude;
+					gap = dist - sa.WorldRadius - sb.WorldRadius;
+					if (dist > 1e-6f) normal = d / dist;
+					return true;
+				}
+				return b is BoxCollider bb && SphereBox(sa, bb, out normal, out gap);
+			}
+			if (a is BoxCollider ba)
+			{
+				if (b is SphereCollider sb)
+				{
+					bool r = SphereBox(sb, ba, out normal, out gap);
+					normal = -normal;
+					return r;
+				}
+				if (b is BoxCollider bb)
+				{
+					Bounds p = ba.bounds, q = bb.bounds;
+					var d = p.center - q.center;
+					gap = float.NegativeInfinity;
+					for (int i = 0; i < 3; i++)
+					{
+						float sep = Math.Abs(BoxCollider.Get(d, i)) - BoxCollider.Get(p.extents + q.extents, i);
+						if (sep > gap) { gap = sep; normal = BoxCollider.Set(Vector3.zero, i, BoxCollider.Get(d, i) >= 0 ? 1 : -1); }
+					}
+					return true;
+				}
+			}
+			return false;
+		}
+
+		static bool SphereBox(SphereCollider s, BoxCollider box, out Vector3 normal, out float gap)
+		{
+			var b = box.bounds;
+			Vector3 c = s.WorldCenter, min = b.min, max = b.max;
+			float r = s.WorldRadius;
+			var p = Vector3.Max(min, Vector3.Min(max, c));
+			var d = c - p;
+			float dist = d.magnitude;
+			if (dist > 1e-6f)
+			{
+				normal = d / dist;
+				gap = dist - r;
+				return true;
+			}
+			// Centre inside the box: leave through the nearest face.
+			float best = float.PositiveInfinity;
+			normal = Vector3.up;
+			for (int i = 0; i < 3; i++)
+			{
+				float toMin = BoxCollider.Get(c, i) - BoxCollider.Get(min, i), toMax = BoxCollider.Get(max, i) - BoxCollider.Get(c, i);
+				if (toMin < best) { best = toMin; normal = BoxCollider.Set(Vector3.zero, i, -1); }
+				if (toMax < best) { best = toMax; normal = BoxCollider.Set(Vector3.zero, i, 1); }
+			}
+			gap = -(best + r);
+			return true;
+		}
+	}
+}
