@@ -50,6 +50,7 @@ public static class Program
 		double due = 0;
 		while (true)
 		{
+			Host.Step(frame);
 			while (lines.TryTake(out var line))
 			{
 				if (!Command(line.Trim()))
@@ -60,7 +61,6 @@ public static class Program
 				Host.Quit();
 				return 0;
 			}
-			Host.Step(frame);
 			due += frame;
 			var wait = due - clock.Elapsed.TotalSeconds;
 			if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
@@ -74,6 +74,7 @@ public static class Program
 	{
 		var parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
 		if (parts.Length == 0) return true;
+		NameItems();
 		switch (parts[0])
 		{
 			case "tap": Host.PointerDown(GameObject.Find("TapButton")); break;
@@ -87,13 +88,19 @@ public static class Program
 		return true;
 	}
 
-	static void Click(string name)
+	/// <summary>
+	/// List items are spawned from the data as copies of one prefab: they take their ball's or character's id as name.
+	/// </summary>
+	static void NameItems()
 	{
-		// List items are spawned from the data as copies of one prefab: they take their ball's or character's id as name.
 		foreach (var item in _scene.Game.GetComponentsInChildren<BallItem>())
 			item.name = ((Snow.Core.Virtual)Scene.Get(item, "_ball")).Id;
 		foreach (var item in _scene.Game.GetComponentsInChildren<CharacterItem>())
 			item.name = ((Snow.Core.Virtual)Scene.Get(item, "_character")).Id;
+	}
+
+	static void Click(string name)
+	{
 		var go = GameObject.Find(name);
 		if (!go)
 		{

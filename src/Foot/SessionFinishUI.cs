@@ -44,8 +44,9 @@ namespace Foot
 				return;
 			}
 
-			app.currencies.Increase(Currencies.Cash, session.get<int>(FootSession.k.CashCollected));
+			// Set first, so the header already counts up this kick's cash.
 			PlayerPrefs.SetInt("FirstKickEnd", 1);
+			app.currencies.Increase(Currencies.Cash, session.get<int>(FootSession.k.CashCollected));
 			session.Finish();
 		}
 	}

@@ -154,7 +154,7 @@ namespace UnityEngine
 			Call(mb, "OnEnable");
 		}
 
-		static void Disable(MonoBehaviour mb)
+		internal static void Disable(MonoBehaviour mb)
 		{
 			if (!mb.onEnabled) return;
 			mb.onEnabled = false;

@@ -87,11 +87,12 @@ namespace UnityEngine
 		public static void RegisterAsset(string path, Object asset) => Resources.registered[Resources.Normalize(path)] = asset;
 
 		/// <summary>
-		/// Destroys every object at once (no messages) and resets time, pending work, assets, PlayerPrefs in memory and
+		/// Disables every behaviour (OnDisable, as when a scene unloads), destroys every object at once and resets time, pending work, assets, PlayerPrefs in memory and
 		/// the stand-in services, so that the next scene starts afresh.
 		/// </summary>
 		public static void Clear()
 		{
+			foreach (var mb in Engine.behaviours.ToArray()) Engine.Disable(mb);
 			foreach (var go in GameObject.all)
 			{
 				go.destroyed = true;
@@ -103,6 +104,7 @@ namespace UnityEngine
 			Time.time = 0; Time.frameDelta = 0; Time.timeScale = 1; Time.inFixedStep = false;
 			Resources.Clear();
 			PlayerPrefs.Clear();
+			Physics.Reset();
 			DG.Tweening.DOTween.Reset();
 			Snow.Services.Ads.Video.Reset();
 			Snow.Services.Ads.Interstitial.Reset();

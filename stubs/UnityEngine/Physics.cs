@@ -16,8 +16,9 @@ namespace UnityEngine
 		public float angularDrag = 0.05f;
 		public bool isKinematic;
 		public bool useGravity = true;
-		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
+		Vector3 _velocity, _angularVelocity; // not serialized, so a copy starts at rest
+		public Vector3 velocity { get => _velocity; set => _velocity = value; }
+		public Vector3 angularVelocity { get => _angularVelocity; set => _angularVelocity = value; }
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += Change(force, mode);
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => angularVelocity += Change(torque, mode);

@@ -12,6 +12,6 @@ namespace Snow.GameHooks
 		/// </summary>
 		protected override void OnSessionReady() { Banner.Show(); }
 		protected override void OnSessionStart() { Banner.Hide(); }
-		protected override void OnSessionFinish(Map instance) { }
+		protected override void OnSessionFinish(Map instance) { Banner.Show(); }
 	}
 }
