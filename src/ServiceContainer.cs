@@ -15,7 +15,6 @@ public static class ServiceContainer
             if (!_gameObject)
             {
                 _gameObject = new GameObject("ServiceContainer");
-                Object.DontDestroyOnLoad(_gameObject);
             }
             return _gameObject;
         }

@@ -13,7 +13,7 @@ namespace DG.Tweening
 
 	public enum Ease { Linear, OutSine, InQuint, OutQuint, InOutQuart, OutBack }
 
-	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+	public enum RotateMode { Fast }
 
 	public class Tween
 	{
@@ -117,16 +117,13 @@ namespace DG.Tweening
 			return d;
 		}
 
-		// Euler-angle rotation toward `end`; Fast takes the shortest way on each axis.
-		internal static Func<Action<float>> Rotate(Func<Vector3> get, Action<Quaternion> set, Vector3 end, RotateMode mode)
+		// Euler-angle rotation toward `end` the shortest way on each axis (RotateMode.Fast, the only mode).
+		internal static Func<Action<float>> Rotate(Func<Vector3> get, Action<Quaternion> set, Vector3 end)
 		{
 			return () => {
 				Vector3 s = get();
-				Vector3 d = mode == RotateMode.Fast
-					? new Vector3(ShortDelta(s.x, end.x), ShortDelta(s.y, end.y), ShortDelta(s.z, end.z))
-					: (mode == RotateMode.FastBeyond360 ? end - s : end);
-				Vector3 to = s + d;
-				return e => set(Quaternion.Euler(e == 1f ? (mode == RotateMode.Fast ? end : to) : s + d * e));
+				Vector3 d = new Vector3(ShortDelta(s.x, end.x), ShortDelta(s.y, end.y), ShortDelta(s.z, end.z));
+				return e => set(Quaternion.Euler(e == 1f ? end : s + d * e));
 			};
 		}
 
@@ -207,10 +204,10 @@ namespace DG.Tweening
 		}
 
 		public static Tween DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-		{ return DOTween.Add(t, duration, DOTween.Rotate(() => t.eulerAngles, q => t.rotation = q, endValue, mode)); }
+		{ return DOTween.Add(t, duration, DOTween.Rotate(() => t.eulerAngles, q => t.rotation = q, endValue)); }
 
 		public static Tween DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-		{ return DOTween.Add(t, duration, DOTween.Rotate(() => t.localEulerAngles, q => t.localRotation = q, endValue, mode)); }
+		{ return DOTween.Add(t, duration, DOTween.Rotate(() => t.localEulerAngles, q => t.localRotation = q, endValue)); }
 
 		public static Tween DORotateQuaternion(this Transform t, Quaternion endValue, float duration)
 		{

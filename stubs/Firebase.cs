@@ -12,13 +12,13 @@ namespace Firebase.RemoteConfig
 {
 	public enum LastFetchStatus { Success, Failure, Pending }
 
-	public enum FetchFailureReason { Invalid, Throttled, Error }
+	public enum FetchFailureReason { Throttled, Error }
 
 	public class ConfigInfo
 	{
 		public LastFetchStatus LastFetchStatus { get; internal set; } = LastFetchStatus.Pending;
 		public FetchFailureReason LastFetchFailureReason { get; internal set; }
-		public DateTime ThrottledEndTime { get; internal set; }
+		public DateTime ThrottledEndTime { get; }
 	}
 
 	public struct ConfigValue

@@ -51,8 +51,8 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		/// <summary>World bounds, as set by whoever builds the object (nothing is drawn here).</summary>
-		public Bounds bounds { get; set; }
+		/// <summary>World bounds: nothing is drawn here, so they stay empty.</summary>
+		public Bounds bounds { get; }
 	}
 
 	public class SpriteRenderer : Renderer

@@ -24,8 +24,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator root;
-		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;     // what the coroutine yielded last
 		internal float resumeAt;  // for WaitForSeconds
@@ -100,7 +98,7 @@ namespace UnityEngine
 				}
 				args = new[] { arg ?? (pt.IsValueType ? Activator.CreateInstance(pt) : null) };
 			}
-			if (Invoke(m, target, args) is IEnumerator routine && target is MonoBehaviour mb) StartCoroutine(mb, routine, null);
+			if (Invoke(m, target, args) is IEnumerator routine && target is MonoBehaviour mb) StartCoroutine(mb, routine);
 			return true;
 		}
 
@@ -200,7 +198,7 @@ namespace UnityEngine
 
 		// ---- Coroutines ----
 
-		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string name)
+		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (!mb.go.activeInHierarchy)
@@ -208,7 +206,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine { owner = mb, root = routine, methodName = name };
+			var c = new Coroutine { owner = mb };
 			c.stack.Push(routine);
 			coroutines.Add(c);
 			Advance(c);

@@ -128,16 +128,14 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 	}
 
-	public enum RuntimePlatform { WindowsEditor, IPhonePlayer, Android }
+	public enum RuntimePlatform { WindowsEditor, Android }
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
 		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static bool isEditor => false;
-		/// <summary>Set by the host.</summary>
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		/// <summary>Where PlayerPrefs and saves go; set by the host (default: a folder under the temp dir).</summary>
 		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "engine-stand-in", "data");
 	}

@@ -39,9 +39,6 @@ namespace UnityEngine
 		{
 			if (!IsNull(obj)) Engine.destroys.Add((obj, Time.time + t));
 		}
-
-		// There are no scene loads here, so every object already lives for the whole run.
-		public static void DontDestroyOnLoad(Object target) { }
 	}
 
 	public sealed class GameObject : Object
@@ -56,8 +53,6 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 		public Transform transform { get; private set; }
 		public GameObject gameObject => this;
-
-		public GameObject() : this("New Game Object") { }
 
 		/// <summary>With typeof(RectTransform) among the types, the transform is a RectTransform.</summary>
 		public GameObject(string name, params Type[] components)
@@ -184,8 +179,6 @@ namespace UnityEngine
 		public bool CompareTag(string tag) => go.CompareTag(tag);
 
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(Type type) => go.GetComponent(type);
-		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
@@ -217,18 +210,16 @@ namespace UnityEngine
 		internal bool awoken, started, onEnabled; // onEnabled: OnEnable sent and no OnDisable since
 		internal int order;                       // its [DefaultExecutionOrder]
 
-		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
 		public Coroutine StartCoroutine(string methodName)
 		{
 			var m = Engine.FindMethod(GetType(), methodName);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started: no such method"); return null; }
-			return Engine.StartCoroutine(this, (IEnumerator)Engine.Invoke(m, this, null), methodName);
+			return Engine.StartCoroutine(this, (IEnumerator)Engine.Invoke(m, this, null));
 		}
 
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.root == routine);
-		public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.methodName == methodName);
 
 		/// <summary>Calls the method of that name after time seconds of scaled time.</summary>
 		public void Invoke(string methodName, float time) => Engine.After(time, this, () => Engine.Call(this, methodName));
@@ -238,16 +229,7 @@ namespace UnityEngine
 	{
 		protected ScriptableObject() { }
 
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-		public static ScriptableObject CreateInstance(Type type) => Create(type, true);
-
-		// Awake and OnEnable run once the fields are set (at once for CreateInstance, after loading for data assets).
-		internal static ScriptableObject Create(Type type, bool awake)
-		{
-			var so = (ScriptableObject)Activator.CreateInstance(type, true);
-			if (awake) Awaken(so);
-			return so;
-		}
+		// Awake and OnEnable run once the fields are set (after loading, for data assets).
 		internal static void Awaken(ScriptableObject so) { Engine.Call(so, "Awake"); Engine.Call(so, "OnEnable"); }
 	}
 
@@ -261,8 +243,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public sealed class HeaderAttribute : Attribute
 	{
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -270,7 +251,6 @@ namespace UnityEngine
 	{
 		internal readonly Type[] types;
 		public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

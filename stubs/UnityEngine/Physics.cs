@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Acceleration, Impulse }
 
 	public class Rigidbody : Component
 	{
@@ -31,8 +31,7 @@ namespace UnityEngine
 			{
 				case ForceMode.Force: return f / mass * Time.fixedDeltaTime;
 				case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
-				case ForceMode.Impulse: return f / mass;
-				default: return f;
+				default: return f / mass; // Impulse
 			}
 		}
 	}
@@ -40,8 +39,6 @@ namespace UnityEngine
 	public class PhysicMaterial : Object
 	{
 		public float bounciness;
-		public float dynamicFriction = 0.6f;
-		public float staticFriction = 0.6f;
 	}
 
 	public abstract class Collider : Component
@@ -63,14 +60,11 @@ namespace UnityEngine
 					{
 						_material.name = sharedMaterial.name + " (Instance)";
 						_material.bounciness = sharedMaterial.bounciness;
-						_material.dynamicFriction = sharedMaterial.dynamicFriction;
-						_material.staticFriction = sharedMaterial.staticFriction;
 					}
 					sharedMaterial = _material;
 				}
 				return _material;
 			}
-			set { _material = value; sharedMaterial = value; }
 		}
 
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
@@ -163,8 +157,7 @@ namespace UnityEngine
 	public class Collision
 	{
 		public Collider collider { get; }
-		public Rigidbody rigidbody => collider.attachedRigidbody;
-		public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
+		public GameObject gameObject { get { var body = collider.attachedRigidbody; return body != null ? body.gameObject : collider.gameObject; } }
 		public Transform transform => gameObject.transform;
 		public Vector3 relativeVelocity { get; }
 
@@ -177,8 +170,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 
 	public static class Physics
@@ -274,11 +265,7 @@ namespace UnityEngine
 							if (trigger)
 								messages.Add(() => { Send(ca, owner[ca], "OnTriggerEnter", cb); Send(cb, owner[cb], "OnTriggerEnter", ca); });
 							else
-								messages.Add(() =>
-								{
-									Send(ca, owner[ca], "OnCollisionEnter", new Collision(cb, relative));
-									Send(cb, owner[cb], "OnCollisionEnter", new Collision(ca, -relative));
-								});
+								messages.Add(() => { Send(ca, owner[ca], "OnCollisionEnter", new Collision(cb, relative)); Send(cb, owner[cb], "OnCollisionEnter", new Collision(ca, -relative)); });
 						}
 				}
 			}

@@ -35,7 +35,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value) => Values[key] = value ?? "";
 
 		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static void DeleteKey(string key) => Values.Remove(key);
 
 		/// <summary>Writes {"int": {...}, "float": {...}, "string": {...}}.</summary>
 		public static void Save()

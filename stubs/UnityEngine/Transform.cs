@@ -50,7 +50,7 @@ namespace UnityEngine
 
 		static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
-		public Transform parent { get => parentT; set => SetParent(value); }
+		public Transform parent => parentT;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		/// <summary>Enumerates a snapshot of the children, so they may be moved while iterating.</summary>
@@ -80,13 +80,11 @@ namespace UnityEngine
 			Engine.HierarchyChanged(gameObject, wasActive);
 		}
 
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-		public void SetSiblingIndex(int index)
+		public void SetAsFirstSibling()
 		{
 			if (parentT == null) return;
 			parentT.children.Remove(this);
-			parentT.children.Insert(System.Math.Max(0, System.Math.Min(index, parentT.children.Count)), this);
+			parentT.children.Insert(0, this);
 		}
 
 		public void LookAt(Transform target) => LookAt(target.position);
@@ -99,7 +97,6 @@ namespace UnityEngine
 
 		/// <summary>Rotates about an axis of its own (local) space.</summary>
 		public void Rotate(Vector3 axis, float angle) => lr = lr * Quaternion.AngleAxis(angle, axis);
-		public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
 	}
 
 	/// <summary>The UI transform: anchors and anchored position are plain stored values (no layout here).</summary>

@@ -11,7 +11,6 @@ namespace UnityEngine.Events
 		readonly List<UnityAction> calls = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
 		public void Invoke()
 		{
 			foreach (var call in calls.ToArray()) call();
@@ -52,7 +51,7 @@ namespace UnityEngine.UI
 	{
 		public class ButtonClickedEvent : Events.UnityEvent { }
 
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 		/// <summary>The Image on the button's object.</summary>
 		public Image image => GetComponent<Image>();
 	}
