@@ -96,7 +96,10 @@ public static class Program
 		foreach (var item in _scene.Game.GetComponentsInChildren<BallItem>())
 			item.name = ((Snow.Core.Virtual)Scene.Get(item, "_ball")).Id;
 		foreach (var item in _scene.Game.GetComponentsInChildren<CharacterItem>())
+		{
 			item.name = ((Snow.Core.Virtual)Scene.Get(item, "_character")).Id;
+			((Button)Scene.Get(item, "_costButton")).name = item.name + "_cost";
+		}
 	}
 
 	static void Click(string name)
