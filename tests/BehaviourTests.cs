@@ -168,7 +168,7 @@ public class BehaviourTests : World
 		var part = child.AddComponent<BoxCollider>();
 		child.AddComponent<ReportCollision>();
 		var collision = (Collision)Activator.CreateInstance(typeof(Collision),
-			BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { part, Vector3.up }, null);
+			BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { part }, null);
 		child.SendMessage("OnCollisionEnter", collision);
 		Assert.Same(collision, received.Last);
 		var loose = new GameObject("Loose");

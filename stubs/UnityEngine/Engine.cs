@@ -165,7 +165,7 @@ namespace UnityEngine
 			foreach (var g in Tree(root).ToList())
 				foreach (var mb in g.components.OfType<MonoBehaviour>().ToArray())
 				{
-					StopCoroutines(mb, c => true);
+					StopCoroutines(mb);
 					Disable(mb);
 				}
 		}
@@ -254,9 +254,9 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 		}
 
-		internal static void StopCoroutines(MonoBehaviour mb, Func<Coroutine, bool> match)
+		internal static void StopCoroutines(MonoBehaviour mb)
 		{
-			foreach (var c in coroutines) if (ReferenceEquals(c.owner, mb) && match(c)) c.done = true;
+			foreach (var c in coroutines) if (ReferenceEquals(c.owner, mb)) c.done = true;
 		}
 
 		// ---- Timed calls and destruction ----
@@ -300,7 +300,7 @@ namespace UnityEngine
 					Debug.LogError("Destroying the Transform component is not allowed; destroy its GameObject.");
 					break;
 				case Component c:
-					if (c is MonoBehaviour mb) { StopCoroutines(mb, _ => true); Disable(mb); }
+					if (c is MonoBehaviour mb) Disable(mb);
 					c.go.components.Remove(c);
 					Kill(c);
 					break;
@@ -315,7 +315,7 @@ namespace UnityEngine
 			c.destroyed = true;
 			if (c is MonoBehaviour mb)
 			{
-				StopCoroutines(mb, _ => true);
+				StopCoroutines(mb);
 				behaviours.Remove(mb);
 				pendingStart.Remove(mb);
 			}

@@ -36,7 +36,6 @@ namespace UnityEngine
 				finally { Time.inFixedStep = false; }
 				Engine.ProcessStarts();
 			}
-			Engine.ProcessStarts();
 			Engine.Tick("Update");
 			Engine.RunCoroutines(false);
 			Engine.RunTimers();

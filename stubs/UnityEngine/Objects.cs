@@ -105,8 +105,7 @@ namespace UnityEngine
 				return transform;
 			}
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var req in r.types)
-					if (GetComponent(req) == null) AddComponent(req);
+				if (GetComponent(r.type) == null) AddComponent(r.type);
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			if (c is MonoBehaviour mb && activeInHierarchy) Engine.Wake(mb);
@@ -249,8 +248,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		internal readonly Type[] types;
-		public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
+		internal readonly Type type;
+		public RequireComponent(Type requiredComponent) { type = requiredComponent; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

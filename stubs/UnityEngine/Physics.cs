@@ -159,9 +159,8 @@ namespace UnityEngine
 		public Collider collider { get; }
 		public GameObject gameObject { get { var body = collider.attachedRigidbody; return body != null ? body.gameObject : collider.gameObject; } }
 		public Transform transform => gameObject.transform;
-		public Vector3 relativeVelocity { get; }
 
-		internal Collision(Collider other, Vector3 relativeVelocity) { collider = other; this.relativeVelocity = relativeVelocity; }
+		internal Collision(Collider other) { collider = other; }
 	}
 
 	public struct RaycastHit
@@ -251,8 +250,6 @@ namespace UnityEngine
 							if (gap >= 0) continue;
 
 							bool trigger = a.isTrigger || b.isTrigger;
-							var other = owner[b];
-							var relative = body.velocity - (other != null ? other.velocity : Vector3.zero);
 							if (!trigger)
 							{
 								t.position += normal * -gap;
@@ -265,7 +262,7 @@ namespace UnityEngine
 							if (trigger)
 								messages.Add(() => { Send(ca, owner[ca], "OnTriggerEnter", cb); Send(cb, owner[cb], "OnTriggerEnter", ca); });
 							else
-								messages.Add(() => { Send(ca, owner[ca], "OnCollisionEnter", new Collision(cb, relative)); Send(cb, owner[cb], "OnCollisionEnter", new Collision(ca, -relative)); });
+								messages.Add(() => { Send(ca, owner[ca], "OnCollisionEnter", new Collision(cb)); Send(cb, owner[cb], "OnCollisionEnter", new Collision(ca)); });
 						}
 				}
 			}

@@ -83,22 +83,22 @@ namespace Snow.Core
 		public static Bounds getBounds( this Transform transform )
 		{
 			var colliders = transform.GetComponentsInChildren<Collider>();
-			if ( colliders.Length > 0 ) {
-				var bounds = colliders[0].bounds;
-				for ( int i = 1; i < colliders.Length; i++ )
-					bounds.Encapsulate( colliders[i].bounds );
-				return bounds;
-			}
+			if ( colliders.Length > 0 )
+				return Encapsulate( System.Array.ConvertAll( colliders, c => c.bounds ) );
 
 			var renderers = transform.GetComponentsInChildren<Renderer>();
-			if ( renderers.Length > 0 ) {
-				var bounds = renderers[0].bounds;
-				for ( int i = 1; i < renderers.Length; i++ )
-					bounds.Encapsulate( renderers[i].bounds );
-				return bounds;
-			}
+			if ( renderers.Length > 0 )
+				return Encapsulate( System.Array.ConvertAll( renderers, r => r.bounds ) );
 
 			return new Bounds( transform.position, Vector3.zero );
+		}
+
+		private static Bounds Encapsulate( Bounds[] all )
+		{
+			var bounds = all[0];
+			for ( int i = 1; i < all.Length; i++ )
+				bounds.Encapsulate( all[i] );
+			return bounds;
 		}
 	}
 }
