@@ -2,7 +2,6 @@
 // Color, Bounds and AnimationCurve, written from what the game's scripts and the other stand-ins call,
 // not from Unity's source.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -23,7 +22,6 @@ namespace UnityEngine
 
 		public override bool Equals(object o) => o is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
 		public override int GetHashCode() => HashCode.Combine(x, y);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
 	}
 
 	[Serializable]
@@ -64,7 +62,6 @@ namespace UnityEngine
 
 		public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
 	}
 
 	/// <summary>Unit quaternion; Euler angles in degrees, applied Z, then X, then Y (q = qY * qX * qZ).</summary>
@@ -172,7 +169,6 @@ namespace UnityEngine
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
 
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
 	}
 
 	public static class Mathf
@@ -224,7 +220,6 @@ namespace UnityEngine
 		public static Color white => new Color(1, 1, 1, 1);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
 
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 	}
 
 	/// <summary>Axis-aligned box by center and extents.</summary>
@@ -247,7 +242,6 @@ namespace UnityEngine
 		}
 		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
 
-		public override string ToString() => $"Center: {center}, Extents: {extents}";
 	}
 
 	[Serializable]

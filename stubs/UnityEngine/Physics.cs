@@ -7,15 +7,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse }
+	public enum ForceMode { Force, Impulse }
 
 	public class Rigidbody : Component
 	{
 		public float mass = 1f;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public bool isKinematic;
-		public bool useGravity = true;
 		Vector3 _velocity, _angularVelocity; // not serialized, so a copy starts at rest
 		public Vector3 velocity { get => _velocity; set => _velocity = value; }
 		public Vector3 angularVelocity { get => _angularVelocity; set => _angularVelocity = value; }
@@ -30,7 +28,6 @@ namespace UnityEngine
 			switch (mode)
 			{
 				case ForceMode.Force: return f / mass * Time.fixedDeltaTime;
-				case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
 				default: return f / mass; // Impulse
 			}
 		}
@@ -44,7 +41,6 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		public bool isTrigger;
-		public bool enabled = true;
 		public PhysicMaterial sharedMaterial;
 		PhysicMaterial _material;
 
@@ -73,8 +69,7 @@ namespace UnityEngine
 		public abstract Bounds bounds { get; }
 
 		internal float Bounciness => sharedMaterial != null ? sharedMaterial.bounciness : 0f;
-		internal abstract float SmallestExtent { get; }
-		internal abstract bool Raycast(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal);
+		internal abstract bool Raycast(Vector3 origin, Vector3 dir, out float distance);
 
 		internal static float MaxAbs(Vector3 v) => Math.Max(Math.Abs(v.x), Math.Max(Math.Abs(v.y), Math.Abs(v.z)));
 		internal static Vector3 Abs(Vector3 v) => new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
@@ -82,20 +77,17 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 
-		internal Vector3 WorldCenter => transform.TransformPoint(center);
+		internal Vector3 WorldCenter => transform.position;
 		internal float WorldRadius => radius * MaxAbs(transform.lossyScale);
 		public override Bounds bounds => new Bounds(WorldCenter, Vector3.one * (2 * WorldRadius));
-		internal override float SmallestExtent => WorldRadius;
 
-		internal override bool Raycast(Vector3 o, Vector3 d, out float t, out Vector3 n)
+		internal override bool Raycast(Vector3 o, Vector3 d, out float t)
 		{
 			Vector3 c = WorldCenter, oc = o - c;
 			float r = WorldRadius, b = Vector3.Dot(oc, d), k = oc.sqrMagnitude - r * r, disc = b * b - k;
 			t = -b - (float)Math.Sqrt(Math.Max(disc, 0));
-			n = (o + d * t - c).normalized;
 			return k > 0 && disc >= 0 && t >= 0;
 		}
 	}
@@ -118,35 +110,26 @@ namespace UnityEngine
 			}
 		}
 
-		internal override float SmallestExtent
-		{
-			get { var e = bounds.extents; return Math.Min(e.x, Math.Min(e.y, e.z)); }
-		}
-
-		internal override bool Raycast(Vector3 o, Vector3 d, out float t, out Vector3 n)
+		internal override bool Raycast(Vector3 o, Vector3 d, out float t)
 		{
 			var b = bounds;
 			Vector3 min = b.min, max = b.max;
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			int axis = 0;
 			for (int i = 0; i < 3; i++)
 			{
 				float oi = Get(o, i), di = Get(d, i), lo = Get(min, i), hi = Get(max, i);
 				if (Math.Abs(di) < 1e-9f)
 				{
-					if (oi < lo || oi > hi) { t = 0; n = Vector3.zero; return false; }
+					if (oi < lo || oi > hi) { t = 0; return false; }
 					continue;
 				}
 				float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
 				if (t1 > t2) (t1, t2) = (t2, t1);
-				if (t1 > tmin) { tmin = t1; axis = i; }
+				tmin = Math.Max(tmin, t1);
 				tmax = Math.Min(tmax, t2);
 			}
 			t = tmin;
-			n = Vector3.zero;
-			if (tmin > tmax || tmin < 0) return false; // missed, behind, or starting inside
-			n = Set(Vector3.zero, axis, Get(d, axis) > 0 ? -1 : 1);
-			return true;
+			return tmin <= tmax && tmin >= 0; // not missed, behind, or starting inside
 		}
 
 		internal static float Get(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
@@ -165,8 +148,6 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Vector3 point;
-		public Vector3 normal;
 		public float distance;
 		public Collider collider;
 	}
@@ -178,7 +159,6 @@ namespace UnityEngine
 
 		const float ContactTolerance = 0.01f; // a pair this close still counts as touching
 		const float BounceThreshold = 2f;     // slower approach speeds do not bounce
-		const float MaxAngularVelocity = 7f;  // rad/s
 
 		static HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
 
@@ -191,7 +171,7 @@ namespace UnityEngine
 
 		static List<Collider> LiveColliders() =>
 			GameObject.All.Where(g => g && g.activeInHierarchy)
-				.SelectMany(g => g.GetComponents<Collider>()).Where(c => c && c.enabled).ToList();
+				.SelectMany(g => g.GetComponents<Collider>()).Where(c => c).ToList();
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
 		{
@@ -207,8 +187,8 @@ namespace UnityEngine
 			var hits = new List<RaycastHit>();
 			if (d.sqrMagnitude == 0) return hits.ToArray();
 			foreach (var c in LiveColliders())
-				if (c.Raycast(origin, d, out float t, out Vector3 n) && t <= maxDistance)
-					hits.Add(new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c });
+				if (c.Raycast(origin, d, out float t) && t <= maxDistance)
+					hits.Add(new RaycastHit { distance = t, collider = c });
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
 
@@ -224,17 +204,15 @@ namespace UnityEngine
 
 			foreach (var body in bodies)
 			{
-				if (body.useGravity) body.velocity += gravity * dt;
+				body.velocity += gravity * dt;
 				body.velocity *= Math.Max(0f, 1f - body.drag * dt);
-				var w = body.angularVelocity * Math.Max(0f, 1f - body.angularDrag * dt);
-				if (w.magnitude > MaxAngularVelocity) w = w.normalized * MaxAngularVelocity;
-				body.angularVelocity = w;
+				var w = body.angularVelocity;
 
 				var t = body.transform;
 				if (w.sqrMagnitude > 0) t.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * t.rotation;
 
-				var own = colliders.Where(c => owner[c] == body).ToList();
-				float extent = own.Count > 0 ? own.Min(c => c.SmallestExtent) : 0f;
+				var own = colliders.OfType<SphereCollider>().Where(c => owner[c] == body).ToList();
+				float extent = own.Count > 0 ? own.Min(c => c.WorldRadius) : 0f;
 				int steps = extent > 0 ? (int)Math.Min(64, Math.Ceiling(body.velocity.magnitude * dt / (0.5f * extent))) : 1;
 				steps = Math.Max(1, steps);
 
@@ -282,45 +260,20 @@ namespace UnityEngine
 				body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		}
 
-		/// <summary>Separation of a from b (negative when overlapping) and the normal that pushes a out of b.</summary>
-		static bool Contact(Collider a, Collider b, out Vector3 normal, out float gap)
+		/// <summary>Separation of the moving sphere a from b (negative when overlapping) and the normal that pushes a out of b.</summary>
+		static bool Contact(SphereCollider a, Collider b, out Vector3 normal, out float gap)
 		{
 			normal = Vector3.up;
 			gap = 0;
-			if (a is SphereCollider sa)
+			if (b is SphereCollider sb)
 			{
-				if (b is SphereCollider sb)
-				{
-					var d = sa.WorldCenter - sb.WorldCenter;
-					float dist = d.magnitude;
-					gap = dist - sa.WorldRadius - sb.WorldRadius;
-					if (dist > 1e-6f) normal = d / dist;
-					return true;
-				}
-				return b is BoxCollider bb && SphereBox(sa, bb, out normal, out gap);
+				var d = a.WorldCenter - sb.WorldCenter;
+				float dist = d.magnitude;
+				gap = dist - a.WorldRadius - sb.WorldRadius;
+				if (dist > 1e-6f) normal = d / dist;
+				return true;
 			}
-			if (a is BoxCollider ba)
-			{
-				if (b is SphereCollider sb)
-				{
-					bool r = SphereBox(sb, ba, out normal, out gap);
-					normal = -normal;
-					return r;
-				}
-				if (b is BoxCollider bb)
-				{
-					Bounds p = ba.bounds, q = bb.bounds;
-					var d = p.center - q.center;
-					gap = float.NegativeInfinity;
-					for (int i = 0; i < 3; i++)
-					{
-						float sep = Math.Abs(BoxCollider.Get(d, i)) - BoxCollider.Get(p.extents + q.extents, i);
-						if (sep > gap) { gap = sep; normal = BoxCollider.Set(Vector3.zero, i, BoxCollider.Get(d, i) >= 0 ? 1 : -1); }
-					}
-					return true;
-				}
-			}
-			return false;
+			return b is BoxCollider bb && SphereBox(a, bb, out normal, out gap);
 		}
 
 		static bool SphereBox(SphereCollider s, BoxCollider box, out Vector3 normal, out float gap)
