@@ -92,11 +92,16 @@ public class GameJobTests : World
 		Launch();
 		var meter = (ForceMeter)Scene.Get(Session, "_forceMeter");
 		var handle = (Transform)Scene.Get(meter, "_handle");
-		meter.Stop();
-		handle.localEulerAngles = Vector3.zero;
+		// The running meter is tapped one physics step before it reaches its centre, and that step is run.
+		var duration = (float)Scene.Get(meter, "_duration");
+		for (int i = 0; i < 100 && Math.Abs(((float)Scene.Get(meter, "_currentTime") + Time.fixedDeltaTime) / duration - 0.5f) > 0.01f; i++)
+			Host.Step(Time.fixedDeltaTime);
+		var played = GameObject.Find("Sound").GetComponent<AudioSource>().played;
 		Tap();
+		Host.Step(Time.fixedDeltaTime);
 		RunUntil(() => Session.ballThrown, 5);
 		Assert.True(Session.has(FootSession.k.IsPerfect));
+		Assert.Contains(played, clip => clip.name == "perfect_kick");
 		for (int i = 0; i < 120; i++)
 		{
 			Host.Step(Frame);

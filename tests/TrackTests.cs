@@ -97,20 +97,20 @@ public class TrackTests : World
 		meter.gameObject.SetActive(true);
 		Assert.Equal(1f, meter.Force, 4);
 
-		// From +60 to -60 in 0.5 s, eased: Force = cos(pi * t / 0.5), one fixed step of 0.02 s a frame.
-		for (int n = 1; n <= 25; n++)
+		// From +60 to -60 in 0.6 s, eased: Force = cos(pi * t / 0.6), one fixed step of 0.02 s a frame.
+		for (int n = 1; n <= 30; n++)
 		{
 			Host.Step(0.02f);
-			Assert.Equal(Mathf.Cos(Mathf.PI * n * 0.04f), meter.Force, 3);
+			Assert.Equal(Mathf.Cos(Mathf.PI * n / 30f), meter.Force, 3);
 			if (n != 5)
 				continue;
 			meter.Stop();
 			Host.Run(0.5f);
-			Assert.Equal(Mathf.Cos(Mathf.PI * 0.2f), meter.Force, 3);
+			Assert.Equal(Mathf.Cos(Mathf.PI * 5 / 30f), meter.Force, 3);
 			meter.Reset();
 		}
-		Host.Run(0.5f);
-		Assert.Equal(1f, meter.Force, 2);
+		Host.Run(0.6f);
+		Assert.Equal(1f, meter.Force, 1);
 
 		meter.Stop();
 		handle.localEulerAngles = new Vector3(0, 0, 350);

@@ -27,6 +27,7 @@ namespace Foot {
                 // _session.
                 _session = transform.getParent<FootSession>();
                 _session.OnFinish += OnSessionFinish;
+                _session.OnPerfect += OnSessionPerfect;
             }
 
             _model.Animator.enabled = !_isPreview;
@@ -36,6 +37,7 @@ namespace Foot {
             app.slots.onUpdate -= UpdateCharacterVirtual;
             if (!_isPreview) {
                 _session.OnFinish -= OnSessionFinish;
+                _session.OnPerfect -= OnSessionPerfect;
             }
         }
 
@@ -80,6 +82,10 @@ namespace Foot {
 
         private void OnSessionFinish(Map instance) {
             UpdateCharacterVirtual();
+        }
+
+        private void OnSessionPerfect() {
+            _model.PlayPerfectAnimation();
         }
     }
 }
