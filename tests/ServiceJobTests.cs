@@ -7,6 +7,7 @@ using Foot;
 using Snow.Core;
 using Snow.Services;
 using Snow.Services.Ads;
+using Snow.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -204,6 +205,21 @@ public class ServiceJobTests : World
 		Assert.Equal(duration, data["duration"]);
 		Assert.Equal(Session.Distance, data["distance"]);
 		Assert.Equal(2, data["ball(clone)_jumps"]);
+	}
+
+	[Fact]
+	public void LaunchesOnFollowingDaysCountConsecutiveDaysAndAMissedDayStartsAgain()
+	{
+		Launch();
+		Relaunch();
+		Assert.Equal(1f, App.stats.get("consecutive_days"));
+		App.saveFile.SetValue("app-last-launch-day", Times.startOfDay.AddDays(-1).Ticks);
+		Relaunch();
+		Assert.Equal(2f, App.stats.get("consecutive_days"));
+		Assert.Single(Analytics.Events, e => e.Name == "Played2consecutiveDays");
+		App.saveFile.SetValue("app-last-launch-day", Times.startOfDay.AddDays(-2).Ticks);
+		Relaunch();
+		Assert.Equal(1f, App.stats.get("consecutive_days"));
 	}
 
 	[Fact]

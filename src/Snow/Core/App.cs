@@ -1,5 +1,7 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using Snow.Utils;
 using UnityEngine;
 
 namespace Snow.Core
@@ -30,6 +32,7 @@ namespace Snow.Core
 
 		private const string SaveFileName = "SaveFile.es3";
 		private const string LaunchedKey = "app-launched";
+		private const string LastLaunchDayKey = "app-last-launch-day";
 
 		/// <summary>
 		/// On the first launch ever (no launch saved yet) "is_first_launch" goes on the instance map
@@ -55,6 +58,16 @@ namespace Snow.Core
 				this.put( "is_first_launch", true );
 				saveFile.SetValue( LaunchedKey, true );
 			}
+
+			// "consecutive_days" rises on a launch the day after the last one, and starts again at 1 after a missed day.
+			var today = Times.startOfDay;
+			var lastLaunchDay = new DateTime( saveFile.getValue( LastLaunchDayKey, 0L ) );
+			if ( today == lastLaunchDay.AddDays( 1 ) ) {
+				stats.set( "consecutive_days", stats.get( "consecutive_days", 0f ) + 1 );
+			} else if ( today != lastLaunchDay ) {
+				stats.set( "consecutive_days", 1 );
+			}
+			saveFile.SetValue( LastLaunchDayKey, today.Ticks );
 		}
 
 		protected override void Start()
