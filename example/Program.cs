@@ -131,8 +131,33 @@ public static class Program
 		if (group) Console.WriteLine($"{indent}{t.name} alpha {group.alpha:0.##}");
 		if (t.GetComponent<OfflineEarningsDialog>() || t.GetComponent<CustomizeUI>() || t.GetComponent<SessionFinishUI>())
 			Console.WriteLine($"{indent}[open: {t.name}]");
-		if (t.GetComponent<Button>()) Console.WriteLine($"{indent}<{t.name}>");
+		if (t.GetComponent<Button>()) Console.WriteLine($"{indent}<{t.name}>{Label(t)}");
 		foreach (Transform child in t)
 			Show(child, indent + "  ");
+	}
+
+	/// <summary>
+	/// What a button's label would say: an upgrade's level and price, the free gift's and the free upgrade's state, from
+	/// the game's own members; a mark on the picked ball or character, whose "Selected" image is on.
+	/// </summary>
+	static string Label(Transform t)
+	{
+		var game = _scene.Game;
+		if (t.name.StartsWith("Upgrade_"))
+		{
+			var upgrade = t.name.Substring("Upgrade_".Length);
+			return $" level {game.GetUpgrade(upgrade)}, ${game.GetUpgradePrice(upgrade)}" + (game.CanUpgrade(upgrade) ? "" : ", not enough cash");
+		}
+		if (t.name == "FreeGiftButton")
+		{
+			var since = game.sinceFreeGiftSpan;
+			return $" {game.freeGiftAmount} diamonds, " + (game.freeGiftAvailable ? "ready" : $"claimed {(int)since.TotalHours} h {since.Minutes} min ago");
+		}
+		if (t.name == "FreeUpgradeButton")
+			return $" {game.FreeUpgradeKey}, " + (game.FreeUpgradeAvailable ? "ready" : "not ready");
+		foreach (Transform child in t)
+			if (child.name.EndsWith("Selected") && child.gameObject.activeSelf)
+				return " [selected]";
+		return "";
 	}
 }

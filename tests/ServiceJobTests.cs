@@ -42,12 +42,12 @@ public class ServiceJobTests : World
 	public void BallsListInOrderLockAboveLevelAndPickFillsSlotAndModel()
 	{
 		Launch();
-		App.stats.set("level", 4);
+		App.stats.set("level", 3);
 		Click("CustomizeButton");
 		var items = Items<BallItem>("Balls_List");
 		Assert.Equal(new[] { "ball_1", "ball_2", "ball_3", "ball_4", "ball_5", "ball_6" },
 			items.Select(i => ((Foot.Virtuals.Ball)Scene.Get(i, "_ball")).Id));
-		Assert.Equal("?\r\nlevel 6", ((Text)Scene.Get(items[3], "_text")).text);
+		Assert.Equal("?\r\nlevel 4", ((Text)Scene.Get(items[3], "_text")).text);
 		Assert.Equal("3/6", GameObject.Find("BallsCountText").GetComponent<Text>().text);
 
 		Press(items[3]);
