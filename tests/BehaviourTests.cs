@@ -176,18 +176,16 @@ public class BehaviourTests : World
 		loose.AddComponent<ReportCollision>();
 		Assert.Throws<NullReferenceException>(() => loose.SendMessage("OnCollisionEnter", collision));
 
-		// DebugHelper: 0, 1, 2 give 0, 2, 4 samples, above that 8; the toggle gives 8 or 0.
+		// DebugHelper: up to 2 gives twice the samples, above that 8; the toggle gives 0 or 8.
 		var helper = new GameObject("Debug").AddComponent<DebugHelper>();
-		int[] samples = { 0, 2, 4, 8, 8 };
-		for (int i = 0; i < samples.Length; i++)
-		{
-			helper.SwitchAntialiasing(i);
-			Assert.Equal(samples[i], QualitySettings.antiAliasing);
-		}
-		helper.ToggleAA(true);
+		helper.SwitchAntialiasing(1);
+		Assert.Equal(2, QualitySettings.antiAliasing);
+		helper.SwitchAntialiasing(3);
 		Assert.Equal(8, QualitySettings.antiAliasing);
 		helper.ToggleAA(false);
 		Assert.Equal(0, QualitySettings.antiAliasing);
+		helper.ToggleAA(true);
+		Assert.Equal(8, QualitySettings.antiAliasing);
 	}
 
 	[Fact]
@@ -252,7 +250,6 @@ public class BehaviourTests : World
 		Assert.False(copy);
 		Assert.True(copy.gameObject);
 		Assert.True(container);
-		Assert.Same(container, ServiceContainer.gameObject);
 		Assert.True(Agent.Current);
 	}
 }

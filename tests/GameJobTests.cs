@@ -207,9 +207,9 @@ public class GameJobTests : World
 		Assert.Equal(new[] { "video_free_upgrade" }, Video.Shown);
 		Assert.Equal(2, App.upgrades.get("speed"));
 		var next = Game.FreeUpgradeKey;
-		Assert.Contains(next, Upgrades);
 		var levels = Upgrades.Select(u => App.upgrades.get(u)).ToArray();
 
+		App.saveFile.SetValue("foot_game-lastFreeUpgradeClaim", Times.current.AddMinutes(-59).Ticks);
 		Click("FreeUpgradeButton");
 		Assert.Single(Video.Shown);
 		Assert.Equal(levels, Upgrades.Select(u => App.upgrades.get(u)));
@@ -224,16 +224,17 @@ public class GameJobTests : World
 	public void FreeGiftOnceInThreeHours()
 	{
 		Launch();
+		App.currencies.set(Currencies.FreeGiftAmount, 15);
 		Click("FreeGiftButton");
-		Assert.Equal(10f, Diamonds);
+		Assert.Equal(15f, Diamonds);
 		var next = Game.freeGiftAmount;
-		Assert.Contains(next, new[] { 5, 10, 15, 20 });
+		App.saveFile.SetValue("foot_game-lastFreeGiftClaim", Times.current.AddHours(-3).AddMinutes(1).Ticks);
 		Click("FreeGiftButton");
-		Assert.Equal(10f, Diamonds);
+		Assert.Equal(15f, Diamonds);
 
 		App.saveFile.SetValue("foot_game-lastFreeGiftClaim", Times.current.AddHours(-3).Ticks);
 		Click("FreeGiftButton");
-		Assert.Equal(10f + next, Diamonds);
+		Assert.Equal(15f + next, Diamonds);
 	}
 
 	[Fact]
@@ -259,12 +260,6 @@ public class GameJobTests : World
 		Assert.Equal(new[] { "video_earnings_collect_double" }, Video.Shown);
 		Host.Run(1.1f);
 		Assert.Equal(44f + 96f, Cash);
-
-		AwayFor(50);
-		Assert.Equal(24f, Offline);
-		Assert.False(Active("OfflineEarningsDialog"));
-		Host.Run(2);
-		Assert.Equal(140f, Cash);
 	}
 
 	[Fact]

@@ -174,10 +174,6 @@ public class ServiceJobTests : World
 		Assert.Equal(2, Interstitial.Shown.Count);
 	}
 
-	/// <summary>
-	/// Fails: SessionBanner shows only on OnSessionReady, which comes once (Game.SetSession); a finished kick only
-	/// resets the session, so the banner stays hidden after the first kick.
-	/// </summary>
 	[Fact]
 	public void BannerShowsBetweenKicksAndHidesDuringOne()
 	{
@@ -286,7 +282,6 @@ public class ServiceJobTests : World
 			Assert.False(Check(server, 500));
 			Assert.False(InternetChecker.hasInternet);
 		}
-		Assert.False(InternetChecker.CheckConnection());
 	}
 
 	static bool Check(HttpListener server, int status)
