@@ -168,7 +168,6 @@ namespace UnityEngine
 			var t = 2f * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
-
 	}
 
 	public static class Mathf
@@ -219,7 +218,6 @@ namespace UnityEngine
 
 		public static Color white => new Color(1, 1, 1, 1);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
-
 	}
 
 	/// <summary>Axis-aligned box by center and extents.</summary>
@@ -241,7 +239,6 @@ namespace UnityEngine
 			center = lo + extents;
 		}
 		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-
 	}
 
 	[Serializable]

@@ -129,7 +129,7 @@ namespace UnityEngine
 				tmax = Math.Min(tmax, t2);
 			}
 			t = tmin;
-			return tmin <= tmax && tmin >= 0; // not missed, behind, or starting inside
+			return tmin <= tmax && tmin >= 0; // false when missed, behind, or starting inside
 		}
 
 		internal static float Get(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
