@@ -40,7 +40,7 @@ public class BallRandomItem : Object
 
 	void UpdateView()
 	{
-		// A missing slot value is read as null here, so Equals is called on whatever get returns.
-		_selectedImage.SetActive(app.slots.get(Constants.Slots.Ball , null).Equals(RandomId));
+		// A missing slot value is read as an empty string, as in BallItem.
+		_selectedImage.SetActive(app.slots.get(Constants.Slots.Ball , string.Empty).Equals(RandomId));
 	}
 }

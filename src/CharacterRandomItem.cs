@@ -42,8 +42,7 @@ public class CharacterRandomItem : Snow.Core.Object
 
 	void UpdateView ()
 	{
-		// Unlike CharacterItem, this comparison is case-sensitive and passes no default to the
-		// slot lookup.
-		_selectedImage.SetActive(app.slots.get(Constants.Slots.Character).Equals(RandomId));
+		// Unlike CharacterItem, this comparison is case-sensitive; a missing slot value reads as empty.
+		_selectedImage.SetActive(app.slots.get(Constants.Slots.Character, string.Empty).Equals(RandomId));
 	}
 }

@@ -77,9 +77,8 @@ public class CollectEffect : Snow.Core.Object
             coinTransform.localScale = Vector3.one;
             coinTransform.localEulerAngles = Vector3.zero;
 
-            // The scale range is 0.75 to _scaleOffset; with the default 0.5 the upper bound is
-            // below the lower one.
-            float scaleValue = Rand.Float(0.75f, 1f * _scaleOffset);
+            // The scale range is 0.75 to 1 + _scaleOffset.
+            float scaleValue = Rand.Float(0.75f, 1f + _scaleOffset);
             float angle = Rand.Float(-1 * _angleOffset, _angleOffset);
             float offsetX = Rand.Float(-1f * _xOffset, _xOffset);
             float offsetY = Rand.Float(-1f * _yOffset, _yOffset);

@@ -71,14 +71,28 @@ public class InternetChecker : MonoBehaviour
     }
 
     /// <summary>
-    /// Rechecks on every pause and focus change, each time with a synchronous request.
+    /// Rechecks on every pause and focus change; the request runs on a worker thread, so a slow network does not
+    /// freeze the game.
     /// </summary>
     void OnApplicationPause(bool pause)
     {
-        CheckConnection();
+        CheckConnectionInBackground();
     }
     void OnApplicationFocus(bool focus)
     {
-        CheckConnection();
+        CheckConnectionInBackground();
+    }
+
+    /// <summary>
+    /// Reachability is read here, on the main thread; only the request goes to the worker.
+    /// </summary>
+    static void CheckConnectionInBackground()
+    {
+        if (Application.internetReachability == NetworkReachability.NotReachable)
+        {
+            hasInternet = false;
+            return;
+        }
+        System.Threading.Tasks.Task.Run(() => hasInternet = GetHtmlFromUri() != string.Empty);
     }
 }

@@ -26,10 +26,15 @@ public class GameJobTests : World
 	float Offline => App.currencies.get(Currencies.OfflineEarnings);
 	FootBall Ball => Session.get<FootBall>(FootSession.k.Ball);
 
+	/// <summary>
+	/// Quits (which marks the time), moves the mark back by the seconds away and starts again.
+	/// </summary>
 	void AwayFor(double seconds)
 	{
+		Host.Quit();
+		Host.Clear();
 		PlayerPrefs.SetString("last_app_session_time", Times.current.AddSeconds(-seconds).Ticks.ToString());
-		Relaunch();
+		Launch();
 	}
 
 	[Fact]
@@ -289,8 +294,16 @@ public class GameJobTests : World
 		Assert.Equal(22f, Offline);
 		Assert.False(Active("OfflineEarningsDialog"));
 
-		PlayerPrefs.SetString("last_app_session_time", Times.current.AddSeconds(-20).Ticks.ToString());
+		// Play time before a pause or a quit is not paid.
+		PlayerPrefs.SetString("last_app_session_time", Times.current.AddSeconds(-100).Ticks.ToString());
 		Host.Pause();
+		Host.Resume();
+		PlayerPrefs.SetString("last_app_session_time", Times.current.AddSeconds(-100).Ticks.ToString());
+		Relaunch();
+		Assert.Equal(22f, Offline);
+
+		Host.Pause();
+		PlayerPrefs.SetString("last_app_session_time", Times.current.AddSeconds(-20).Ticks.ToString());
 		Host.Resume();
 		Assert.Equal(30f, Offline);
 		Assert.True(Active("OfflineEarningsDialog"));

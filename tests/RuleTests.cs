@@ -37,6 +37,15 @@ public class RuleTests : World
 		map.putAll(other);
 		Assert.Equal(7, map.get<int>("n"));
 		Assert.Equal(5, updates);
+
+		// Stored value against num: equal counts unless the flag says otherwise; a missing key is never more.
+		Assert.True(map.moreThan("n", 6));
+		Assert.True(map.moreThan("n", 7));
+		Assert.False(map.moreThan("n", 7, false));
+		Assert.False(map.moreThan("missing", 0));
+		Assert.True(map.lessThan("n", 8));
+		Assert.True(map.lessThan("n", 7));
+		Assert.False(map.lessThan("n", 7, false));
 	}
 
 	[Fact]
@@ -182,7 +191,12 @@ public class RuleTests : World
 	class Part : BaseComponent
 	{
 		public readonly List<string> Log = new List<string>();
-		protected override void OnStart() => Log.Add("start");
+		public Part Adds;
+		protected override void OnStart()
+		{
+			Log.Add("start");
+			if (Adds != null) Container.AddComponent(Adds);
+		}
 		protected override void OnEnable() => Log.Add("enable");
 		protected override void OnDisable() => Log.Add("disable");
 	}
@@ -191,10 +205,13 @@ public class RuleTests : World
 	public void BaseComponentStartsBeforeItEnables()
 	{
 		var owner = new GameObject("Owner").AddComponent<Snow.Core.Object>();
+		var added = new Part();
+		owner.AddComponent(new Part { Adds = added });
 		var early = owner.AddComponent(new Part());
 		early.Enable();
 		Assert.Empty(early.Log);
 		Host.Step(Frame);
+		Assert.Equal(new[] { "start" }, added.Log);
 		early.Enable();
 		Assert.Equal(new[] { "start", "enable" }, early.Log);
 		early.Disable();
@@ -274,5 +291,20 @@ public class RuleTests : World
 		Assert.Equal(2, done);
 		Assert.Equal(new Vector2(0, 1.2f), rect.anchorMin);
 		Assert.Equal(new Vector2(1, 1.2f), rect.anchorMax);
+
+		// The other edges: in from the edge to the middle, and out through the same edge.
+		void Slide(DialogExtensions.OffscreenPositions pos, Vector2 inMin, Vector2 inMax, Vector2 midMin, Vector2 midMax, Vector2 outMin, Vector2 outMax)
+		{
+			rect.AnimateToCenter(pos, 0.5f);
+			Assert.Equal((inMin, inMax), (rect.anchorMin, rect.anchorMax));
+			Host.Run(0.55f);
+			Assert.Equal((midMin, midMax), (rect.anchorMin, rect.anchorMax));
+			rect.AnimateToOffscreen(pos, 0, 0.5f);
+			Host.Run(0.55f);
+			Assert.Equal((outMin, outMax), (rect.anchorMin, rect.anchorMax));
+		}
+		Slide(DialogExtensions.OffscreenPositions.Bottom, new(0, -1.2f), new(1, -1.2f), new(0, 0.5f), new(1, 0.5f), new(0, -1.2f), new(1, -1.2f));
+		Slide(DialogExtensions.OffscreenPositions.Left, new(-1.2f, 0), new(-1.2f, 1), new(0.5f, 0), new(0.5f, 1), new(-1.5f, 0), new(-1.5f, 1));
+		Slide(DialogExtensions.OffscreenPositions.Right, new(1.2f, 0), new(1.2f, 1), new(0.5f, 0), new(0.5f, 1), new(1.5f, 0), new(1.5f, 1));
 	}
 }

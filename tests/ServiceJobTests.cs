@@ -1,8 +1,11 @@
 using System;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Threading.Tasks;
 using Foot;
 using Snow.Core;
 using Snow.Services;
@@ -126,6 +129,7 @@ public class ServiceJobTests : World
 	{
 		var log = new StringWriter();
 		var console = Console.Out;
+		var culture = CultureInfo.CurrentCulture;
 		var server = Path.Combine(Saves, "remote.txt");
 		Console.SetOut(TextWriter.Synchronized(log));
 		try
@@ -141,9 +145,19 @@ public class ServiceJobTests : World
 			Relaunch();
 			Poll(() => App.config.get<int>("interstitial_hook_min_time") == 20);
 			Assert.Equal(180, App.config.get<int>("interstitial_hook_max_time"));
+
+			// A float default reads the same where the decimal separator is a comma.
+			Host.Quit();
+			Host.Clear();
+			Host.RegisterAsset("Snow/RemoteConfiguratorSettings", Scene.Set(new RemoteConfiguratorSettings(), "_remoteVariables",
+				new[] { new RemoteVariable { Name = "ratio", DefaultValue = "1.5", Type = RemoteVariable.VarType.Float } }));
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Launch();
+			Assert.Equal(1.5f, App.config.get<float>("ratio"));
 		}
 		finally
 		{
+			CultureInfo.CurrentCulture = culture;
 			Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", null);
 			Console.SetOut(console);
 		}
@@ -281,6 +295,23 @@ public class ServiceJobTests : World
 			Assert.True(InternetChecker.hasInternet);
 			Assert.False(Check(server, 500));
 			Assert.False(InternetChecker.hasInternet);
+
+			// On a pause (focus lost, then paused) each check waits for its answer off the main thread.
+			new GameObject("Checker").AddComponent<InternetChecker>();
+			var answers = Task.Run(async () =>
+			{
+				for (int i = 0; i < 2; i++)
+				{
+					var context = await server.GetContextAsync();
+					await Task.Delay(1000);
+					context.Response.Close();
+				}
+			});
+			var clock = Stopwatch.StartNew();
+			Host.Pause();
+			Assert.True(clock.ElapsedMilliseconds < 500, clock.ElapsedMilliseconds + " ms");
+			Assert.True(SpinWait.SpinUntil(() => InternetChecker.hasInternet, 10000));
+			Assert.True(answers.Wait(10000));
 		}
 	}
 

@@ -161,6 +161,13 @@ public class TrackTests : World
 		Turned(turn, t);
 		Assert.Equal(100f, lens.fieldOfView);
 
+		// A reset while the kick's field of view tweens run keeps its own.
+		cam.StartFollow(ball.GetComponent<FootBall>());
+		Host.Run(1);
+		cam.Reset();
+		Host.Run(6);
+		Assert.Equal(100f, lens.fieldOfView);
+
 		// A later slow motion replaces the running one.
 		cam.SlowMotion(0.2f, 1f);
 		cam.SlowMotion(2f, 0.3f);

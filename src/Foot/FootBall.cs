@@ -369,17 +369,16 @@ namespace Foot
                 _collectSprite.color = c;
 
                 _collectSprite.DOFade(1, 0.125f / FootSession.TimeMultiplier);
-                // Unlike CollectCo, these waits multiply by TimeMultiplier while the tweens divide
-                // by it.
-                yield return new WaitForSeconds(0.125f * FootSession.TimeMultiplier);
+                // As in CollectCo, the waits divide by TimeMultiplier like the tweens.
+                yield return new WaitForSeconds(0.125f / FootSession.TimeMultiplier);
 
                 _collectSpriteParent.transform.DOScale(2, 0.5f / FootSession.TimeMultiplier);
                 _collectSprite.DOFade(0, 0.5f / FootSession.TimeMultiplier);
-                yield return new WaitForSeconds(0.25f * FootSession.TimeMultiplier);
+                yield return new WaitForSeconds(0.25f / FootSession.TimeMultiplier);
 
                 app.currencies.Increase(currency, amount);
 
-                yield return new WaitForSeconds(AirCollectDelay * FootSession.TimeMultiplier);
+                yield return new WaitForSeconds(AirCollectDelay / FootSession.TimeMultiplier);
             }
         }
 

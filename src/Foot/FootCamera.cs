@@ -116,6 +116,8 @@ namespace Foot {
         }
 
         public void Reset() {
+            // Stops the kick's field of view tweens, which would otherwise overwrite the reset value.
+            _camera.DOKill();
             this.transform.position = _initialPos;
             this.transform.rotation = _initialRotation;
             _camera.fieldOfView = CameraFov;

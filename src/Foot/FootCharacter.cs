@@ -73,6 +73,7 @@ namespace Foot {
             if (!oldCharacter || !oldCharacter.Id.Equals(_character.Id)) {
                 _modelParent.Clear();
                 _model = _modelParent.transform.AddLocalReset<FootCharacterModel>(_character.Prefab);
+                _model.Animator.enabled = !_isPreview;
             }
         }
 

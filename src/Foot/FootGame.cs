@@ -53,6 +53,15 @@ namespace Foot {
             // Only after Start, so a pause-resume during startup does not count earnings twice.
             if (!pauseStatus && started) {
                 InvalidateOfflineEarnings();
+            } else if (started) {
+                PlayerPrefs.SetString(Constants.Stats.LastAppSessionTime, Times.current.Ticks.ToString());
+            }
+        }
+
+        // Going to the background or quitting marks the time, so only the time away is paid as offline earnings.
+        private void OnApplicationQuit() {
+            if (started) {
+                PlayerPrefs.SetString(Constants.Stats.LastAppSessionTime, Times.current.Ticks.ToString());
             }
         }
 
@@ -159,7 +168,7 @@ namespace Foot {
                 // OnLevelUp gets the level before the increase; the analytics event gets the level
                 // after.
                 OnLevelUp(currentLevel);
-                SendLevelUpEvent(currentLevel+addLevel);
+                SendLevelUpEvent(currentLevel+addLevel, currentLevel);
             }
         }
 
@@ -171,24 +180,27 @@ namespace Foot {
             return percentage;
         }
 
-        public void SendLevelUpEvent(int level) {
+        /// <summary>
+        /// A milestone event is sent once, by the level-up that passes it.
+        /// </summary>
+        public void SendLevelUpEvent(int level, int previousLevel) {
 
-            if(level >= 17)
+            if(level >= 17 && previousLevel < 17)
             {
                 Debug.LogError("Reached" + level);
                 Analytics.Log("Finished_the_game_(level_18)");
             }
-            else if(level >= 9)
+            else if(level >= 9 && previousLevel < 9)
             {
                 Debug.LogError("Reached" + level);
                 Analytics.Log("Reached_level_10");
             }
-            else if (level >= 5)
+            else if (level >= 5 && previousLevel < 5)
             {
                 Debug.LogError("Reached" + level);
                 Analytics.Log("Reached_level_6");
             }
-            else if (level >= 2)
+            else if (level >= 2 && previousLevel < 2)
             {
                 Analytics.Log("Reached_Level_3");
                 Debug.LogError("Reached" + level);
@@ -274,12 +286,11 @@ namespace Foot {
                 var ticks = Times.current.Ticks;
                 app.saveFile.SetValue(FreeGiftLastClaimTime, ticks);
                 app.currencies.Increase("diamonds", freeGiftAmount);
+                Analytics.Log("clicks_on_Gift_button", "clicks_on_Gift_button", app.currencies.get(Currencies.FreeGiftAmount, 10));
                 int[] randValues = { 5, 10, 15, 20 };
                 // The next gift amount is picked now and saved, so the UI can show it ahead of
                 // time.
                 app.currencies.set(Currencies.FreeGiftAmount, Rand.Item(randValues));
-
-                Analytics.Log("clicks_on_Gift_button", "clicks_on_Gift_button", app.currencies.get(Currencies.FreeGiftAmount));
             }
         }
     }

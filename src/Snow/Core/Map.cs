@@ -15,12 +15,11 @@ namespace Snow.Core
 			{ }
 
 		/// <summary>
-		/// The Hashtable indexer returns null for a missing key, which is why the null check
-		/// chooses between update and Add.
+		/// ContainsKey chooses between update and Add, so a key stored with a null value is updated too.
 		/// </summary>
 		public void on( string key )
 		{
-			if (this[key] != null)
+			if (ContainsKey(key))
 				this[key] = true;
 			else Add (key, true);
 			onUpdate();
@@ -28,7 +27,7 @@ namespace Snow.Core
 		
 		public void off( string key )
 		{
-			if (this[key] != null)
+			if (ContainsKey(key))
 				this[key] = false;
 			else Add (key, false);
 			onUpdate();
@@ -36,7 +35,7 @@ namespace Snow.Core
 		
 		public void put( string key, object value )
 		{
-			if ( this[key] != null ) {
+			if ( ContainsKey(key) ) {
 				this[key] = value;
 			} else {
 				Add (key, value);
@@ -78,13 +77,13 @@ namespace Snow.Core
 		public bool moreThan( string key, int num, bool equalIsMore = true )
 		{
 			var val = this.get( key, int.MinValue );
-			return num > val;
+			return val > num || ( equalIsMore && val == num );
 		}
 		
 		public bool lessThan( string key, int num, bool equalIsLess = true )
 		{
 			var val = this.get( key, int.MinValue );
-			return num < val;
+			return val < num || ( equalIsLess && val == num );
 		}
 
 		public bool equals( string key, object target )

@@ -44,7 +44,7 @@ namespace Snow.Core
 	    protected virtual void Start()
 	    {
 		    _started = true;
-		    foreach ( var c in _components ) {
+		    foreach ( var c in _components.ToArray() ) {
 			    c.Start();
 		    }
 	    }

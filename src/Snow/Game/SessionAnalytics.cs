@@ -60,8 +60,7 @@ namespace Snow.Game
 				if ( obj == null ) {
 					data[prefix + kvp.Key] = kvp.Value;
 				} else {
-					var pref = string.IsNullOrEmpty(prefix) ? string.Empty : prefix + "_";
-					pref = pref + obj.name.ToLower() + "_";
+					var pref = prefix + obj.name.ToLower() + "_";
 					populateSessionFinishData( data, obj.Instance, pref );
 				}
 			}

@@ -75,9 +75,9 @@ public class RemoteConfigurator : Service
                             break;
 
                         case RemoteVariable.VarType.Float:
-                            // float.Parse follows the current culture, so a default like "1.5" can
-                            // fail where the decimal separator is a comma.
-                            float newVal_float = float.Parse(value);
+                            // Parsed with the invariant culture, so a default like "1.5" reads the
+                            // same where the decimal separator is a comma.
+                            float newVal_float = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                             tempConfig.put(iv.Name, newVal_float);
                             defaults.Add(iv.Name, newVal_float);
                             break;
@@ -124,7 +124,7 @@ public class RemoteConfigurator : Service
                             break;
 
                         case RemoteVariable.VarType.Float:
-                            float newVal_float = float.Parse(value);
+                            float newVal_float = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                             tempConfig.put(iv.Name, newVal_float);
                             break;
 

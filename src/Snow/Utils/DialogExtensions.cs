@@ -55,14 +55,14 @@ public static class DialogExtensions
         }
         else if (pos == OffscreenPositions.Bottom)
         {
-            min_x = 1f;
+            min_x = 0;
             max_x = 1f;
             max_x_final = 1f;
 
             min_x_final = 0;
 
-            min_y = 1.2f;
-            max_y = 1.2f;
+            min_y = -1.2f;
+            max_y = -1.2f;
 
             min_y_final = 0.5f;
             max_y_final = 0.5f;
@@ -83,17 +83,17 @@ public static class DialogExtensions
         }
         else if (pos == OffscreenPositions.Right) //right offscreen
         {
-            min_x = 1f;
-            max_x = 1f;
+            min_x = 1.2f;
+            max_x = 1.2f;
 
-            min_x_final = 0f;
-            max_x_final = 1f;
+            min_x_final = 0.5f;
+            max_x_final = 0.5f;
 
-            min_y = 1.2f;
-            max_y = 1.2f;
+            min_y = 0;
+            max_y = 1f;
+            max_y_final = 1f;
 
-            min_y_final = 0.5f;
-            max_y_final = 0.5f;
+            min_y_final = 0f;
         }
 
         rect.anchorMin = new Vector2(min_x, min_y);
@@ -129,15 +129,15 @@ public static class DialogExtensions
         {
             min_x = 0;
             min_y = 1f;
-            max_x = 1.2f;
-            max_y = 1.2f;
+            max_x = -1.2f;
+            max_y = -1.2f;
         }
         else if (pos == OffscreenPositions.Left)
         {
-            min_x = 0;
-            min_y = 1f;
-            max_x = 1.2f;
-            max_y = 1.2f;
+            min_x = -1.5f;
+            min_y = -1.5f;
+            max_x = 0f;
+            max_y = 1f;
         }
         else if (pos == OffscreenPositions.Right) //right offscreen
         {
