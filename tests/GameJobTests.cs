@@ -27,13 +27,19 @@ public class GameJobTests : World
 	FootBall Ball => Session.get<FootBall>(FootSession.k.Ball);
 
 	/// <summary>
+	/// Moves the offline earnings' time mark to the given seconds ago.
+	/// </summary>
+	static void MarkSecondsAgo(double seconds) =>
+		PlayerPrefs.SetString("last_app_session_time", Times.current.AddSeconds(-seconds).Ticks.ToString());
+
+	/// <summary>
 	/// Quits (which marks the time), moves the mark back by the seconds away and starts again.
 	/// </summary>
 	void AwayFor(double seconds)
 	{
 		Host.Quit();
 		Host.Clear();
-		PlayerPrefs.SetString("last_app_session_time", Times.current.AddSeconds(-seconds).Ticks.ToString());
+		MarkSecondsAgo(seconds);
 		Launch();
 	}
 
@@ -295,15 +301,15 @@ public class GameJobTests : World
 		Assert.False(Active("OfflineEarningsDialog"));
 
 		// Play time before a pause or a quit is not paid.
-		PlayerPrefs.SetString("last_app_session_time", Times.current.AddSeconds(-100).Ticks.ToString());
+		MarkSecondsAgo(100);
 		Host.Pause();
 		Host.Resume();
-		PlayerPrefs.SetString("last_app_session_time", Times.current.AddSeconds(-100).Ticks.ToString());
+		MarkSecondsAgo(100);
 		Relaunch();
 		Assert.Equal(22f, Offline);
 
 		Host.Pause();
-		PlayerPrefs.SetString("last_app_session_time", Times.current.AddSeconds(-20).Ticks.ToString());
+		MarkSecondsAgo(20);
 		Host.Resume();
 		Assert.Equal(30f, Offline);
 		Assert.True(Active("OfflineEarningsDialog"));
