@@ -316,7 +316,7 @@ public class GameEnvironment : Snow.Core.Object
     {
         // The ball is only known after the session starts; BlocksUpdate reads it only while
         // _started is true.
-        _ball = _session.get<FootBall>("ball").transform;
+        _ball = _session.get<FootBall>(FootSession.Keys.Ball).transform;
         _started = true;
 
         ResetBlocks();

@@ -24,7 +24,7 @@ public class GameJobTests : World
 	static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
 	static bool Active(string name) => GameObject.Find(name) != null;
 	float Offline => App.currencies.get(Currencies.OfflineEarnings);
-	FootBall Ball => Session.get<FootBall>(FootSession.k.Ball);
+	FootBall Ball => Session.get<FootBall>(FootSession.Keys.Ball);
 
 	/// <summary>
 	/// Moves the offline earnings' time mark to the given seconds ago.
@@ -78,13 +78,13 @@ public class GameJobTests : World
 		RunUntil(() => Session.ballThrown, 5);
 		RunUntil(() => Active("CollectButton"));
 
-		var distance = Session.get<float>(FootSession.k.Distance);
+		var distance = Session.get<float>(FootSession.Keys.Distance);
 		Assert.True(distance > 40, "distance " + distance);
 		Assert.Equal(Session.Distance, distance);
 		Assert.Equal(distance, App.stats.get("best_distance"));
 		Assert.Equal(new[] { (long)distance }, Leaderboards.Reported);
 		var cash = (int)((0.6f + 0.03f * 1) * distance);
-		Assert.Equal(cash, Session.get<int>(FootSession.k.CashCollected));
+		Assert.Equal(cash, Session.get<int>(FootSession.Keys.CashCollected));
 
 		var before = Cash;
 		Click("CollectButton");
@@ -111,7 +111,7 @@ public class GameJobTests : World
 		Tap();
 		Host.Step(Time.fixedDeltaTime);
 		RunUntil(() => Session.ballThrown, 5);
-		Assert.True(Session.has(FootSession.k.IsPerfect));
+		Assert.True(Session.has(FootSession.Keys.IsPerfect));
 		Assert.Contains(played, clip => clip.name == "perfect_kick");
 		for (int i = 0; i < 120; i++)
 		{
@@ -128,14 +128,14 @@ public class GameJobTests : World
 		Tap();
 		RunUntil(() => Session.ballThrown, 5);
 		Host.Run(1);
-		Assert.False(Session.has(FootSession.k.IsPerfect));
+		Assert.False(Session.has(FootSession.Keys.IsPerfect));
 		Assert.True(Ball.transform.position.x < -1, "x " + Ball.transform.position.x);
 	}
 
 	void KickAndCollect(float distance)
 	{
 		KickUntilStopped();
-		Session.put(FootSession.k.Distance, distance);
+		Session.put(FootSession.Keys.Distance, distance);
 		Click("CollectButton");
 		RunUntil(() => !Session.has("started"), 2);
 	}
@@ -179,7 +179,7 @@ public class GameJobTests : World
 			jump.tag = Tags.JumpCollect;
 			jump.position = Ball.transform.position;
 			Host.Run(0.1f);
-			jumps[i] = Ball.Instance.get<int>(FootBall.j.Jumps);
+			jumps[i] = Ball.Instance.get<int>(FootBall.Keys.Jumps);
 			RunUntil(() => jump.name == "Pooled", 2);
 			PlayerPrefs.SetInt("TutorialUpgrade", 1);
 		}

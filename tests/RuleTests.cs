@@ -160,7 +160,7 @@ public class RuleTests : World
 	{
 		var session = new GameObject("Session").AddComponent<Probe>();
 		var log = session.Log;
-		session.OnFinish += instance => log.Add("OnFinish " + instance.has(Snow.Game.Session.q.Finished));
+		session.OnFinish += instance => log.Add("OnFinish " + instance.has(Snow.Game.Session.States.Finished));
 		session.Finish();
 		session.Pause();
 		session.Resume();
@@ -182,7 +182,7 @@ public class RuleTests : World
 
 		log.Clear();
 		session.Reset();
-		Assert.False(session.has(Snow.Game.Session.q.Started));
+		Assert.False(session.has(Snow.Game.Session.States.Started));
 		Assert.NotSame(config, session.Config);
 		session.StartSession();
 		Assert.Equal(new[] { "reset", "start" }, log);

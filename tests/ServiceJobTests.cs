@@ -38,7 +38,7 @@ public class ServiceJobTests : World
 		if (video)
 			Video.Show("test");
 		Click("CollectButton");
-		RunUntil(() => !Session.has(Snow.Game.Session.q.Started));
+		RunUntil(() => !Session.has(Snow.Game.Session.States.Started));
 	}
 
 	[Fact]

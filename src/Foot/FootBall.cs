@@ -165,7 +165,7 @@ namespace Foot
 
             Rigidbody.isKinematic = false;
             Rigidbody.AddForce(throwForce);
-            _isPerfect = _game.Session.has("is_perfect");
+            _isPerfect = _game.Session.has(FootSession.Keys.IsPerfect);
 
             if (_isPerfect)
             {
@@ -430,7 +430,7 @@ namespace Foot
 
                 Sound.Play(_popSound);
 
-                instance.Increase(j.Jumps, 1);
+                instance.Increase(Keys.Jumps, 1);
             }
         }
 
@@ -493,7 +493,7 @@ namespace Foot
         }
 
         public event Act OnStop = delegate { };
-        public static class j
+        public static class Keys
         {
             public const string Jumps = "jumps";
         }

@@ -146,7 +146,7 @@ namespace Foot {
             if (footLevels.Levels.Length <= currentLevel) {
                 return;
             }
-            var distanceCompleted = (int) sessionInstance.get("distance", 1f);
+            var distanceCompleted = (int) sessionInstance.get(FootSession.Keys.Distance, 1f);
             var addLevel = 0;
             var levelIndex = currentLevel;
             var levelData = footLevels.Levels[levelIndex];

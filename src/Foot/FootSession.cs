@@ -21,7 +21,7 @@ namespace Foot
 		/// <summary>
 		/// Keys for values stored on the session with put and read back with get.
 		/// </summary>
-		public static class k{
+		public static class Keys{
 			public const string Ball					= "ball";
 			public const string IsPerfect			= "is_perfect";
 			public const string CashCollected		= "cash_collected";
@@ -153,7 +153,7 @@ namespace Foot
 			ballThrown = false;
 
 			_ballTouched = false;
-			this.put(k.Ball, _ball);
+			this.put(Keys.Ball, _ball);
 
 			StartCoroutine(StartSessionCorutine());
 		}
@@ -179,7 +179,7 @@ namespace Foot
 			// keeping coefficient 1 and no sideways push.
 			bool isPerfect = Mathf.Abs(forceMeterValue) <= _perfectOffset;
 
-			this.put(k.IsPerfect, isPerfect);
+			this.put(Keys.IsPerfect, isPerfect);
 
 			if (!isPerfect)
 			{
@@ -306,11 +306,11 @@ namespace Foot
 				_postDistance = transform.Add(_postDistancePrefabNormal , true) .transform;
 			} else{
 				_postDistance = transform.Add (_postDistancePrefabBest, true).transform;
-				Analytics.Log ("User_best_distance" , "User_best_distance" , this.get <float>("distance"));
+				Analytics.Log ("User_best_distance" , "User_best_distance" , this.get <float>(Keys.Distance));
 			}
 
 
-			_postDistance.GetComponentInChildren <TextMeshPro>().text = string.Format("{0:0.} m", this.get <float>("distance"));
+			_postDistance.GetComponentInChildren <TextMeshPro>().text = string.Format("{0:0.} m", this.get <float>(Keys.Distance));
 			var startPos = new Vector3(-1, 0, -1);
 			startPos.y += 2;
 			_postDistance.transform.position = _ball.transform.position + startPos;
@@ -362,8 +362,8 @@ namespace Foot
 			cashRate += level * 0.03f;
 			var totalGoldGot = (int)(cashRate * distance);
 
-			this.put(k.CashCollected, totalGoldGot);
-			this.put(k.Distance, distance);
+			this.put(Keys.CashCollected, totalGoldGot);
+			this.put(Keys.Distance, distance);
 		}
 
 		protected override void onSessionFinish()

@@ -93,7 +93,7 @@ namespace Foot
 		void Update()
 		{
 			// The live distance shows only between the session's "started" and "finished" marks.
-			if (_session && _session.has("started") && !_session.has("finished"))
+			if (_session && _session.has(FootSession.States.Started) && !_session.has(FootSession.States.Finished))
 			{
 				float distance = _session.Distance;
 				_distanceText.text = string.Format("{0:0.}M", distance);

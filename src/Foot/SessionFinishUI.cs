@@ -26,8 +26,8 @@ namespace Foot
 		public void PlayShowSound()
 		{
 			var session = FootGame.instance.session;
-			_distanceText.text = string.Format("{0:0.}M", session.get<float>(FootSession.k.Distance));
-			_cashText.text = string.Format("{0}", session.get<int>(FootSession.k.CashCollected));
+			_distanceText.text = string.Format("{0:0.}M", session.get<float>(FootSession.Keys.Distance));
+			_cashText.text = string.Format("{0}", session.get<int>(FootSession.Keys.CashCollected));
 
 			Sound.Play(_showSound);
 		}
@@ -39,14 +39,14 @@ namespace Foot
 		void Collect()
 		{
 			var session = FootGame.instance.session;
-			if (session.has(Session.q.Finished))
+			if (session.has(Session.States.Finished))
 			{
 				return;
 			}
 
 			// Set first, so the header already counts up this kick's cash.
 			PlayerPrefs.SetInt("FirstKickEnd", 1);
-			app.currencies.Increase(Currencies.Cash, session.get<int>(FootSession.k.CashCollected));
+			app.currencies.Increase(Currencies.Cash, session.get<int>(FootSession.Keys.CashCollected));
 			session.Finish();
 		}
 	}

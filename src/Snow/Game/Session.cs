@@ -9,7 +9,7 @@ namespace Snow.Game
 	public abstract class Session : Snow.Core.Object
 	{
 		/* Convenience Classes */
-		public static class q
+		public static class States
 		{
 			public const string Started = "started";
 			public const string Paused = "paused";
@@ -63,7 +63,7 @@ namespace Snow.Game
 		/// </summary>
 		public void StartSession( Map config )
 		{
-			bool alreadyStarted = this.has(q.Started);
+			bool alreadyStarted = this.has(States.Started);
 			if ( !alreadyStarted )
 			{
 				_instance = new Map();
@@ -71,7 +71,7 @@ namespace Snow.Game
 				onSessionStart();
 				// The started flag is set after onSessionStart, so subclass data written there
 				// lives in the new instance.
-				_instance.on(q.Started);
+				_instance.on(States.Started);
 
 				if (OnStart != null) {
 					OnStart();
@@ -85,11 +85,11 @@ namespace Snow.Game
 		/// </summary>
 		public void Finish()
 		{
-			bool started = this.has( q.Started );
-			bool alreadyFinished = this.has(q.Finished);
+			bool started = this.has( States.Started );
+			bool alreadyFinished = this.has(States.Finished);
 
 			if ( started && !alreadyFinished ) {
-				_instance.on(q.Finished);
+				_instance.on(States.Finished);
 				
 				if (OnFinish != null) {
 					OnFinish( _instance );
@@ -105,12 +105,12 @@ namespace Snow.Game
 		/// </summary>
 		public void Pause()
 		{
-			bool started = this.has( q.Started );
-			bool alreadyFinished = this.has( q.Finished );
+			bool started = this.has( States.Started );
+			bool alreadyFinished = this.has( States.Finished );
 			
 			if ( started && !alreadyFinished ) {
 				onSessionPause();
-				_instance.on( q.Paused );
+				_instance.on( States.Paused );
 				if (OnPause != null) {
 					OnPause();
 				}
@@ -119,10 +119,10 @@ namespace Snow.Game
 
 		public void Resume()
 		{
-			bool paused = this.has( q.Paused );
+			bool paused = this.has( States.Paused );
 			if (paused) {
 				onSessionResume();
-				_instance.off( q.Paused );
+				_instance.off( States.Paused );
 				if (OnResume != null) {
 					OnResume();
 				}
