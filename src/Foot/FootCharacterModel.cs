@@ -6,9 +6,6 @@ using Object = Snow.Core.Object;
 namespace Foot {
     public class FootCharacterModel : Object {
         [SerializeField] private AudioClip[] stepSound; 
-        /// <summary>
-        /// Holds the kick trigger name; PlayKickAnimation sets the same name directly.
-        /// </summary>
         private static class AnimationProperties {
             public const string Kick = "kick";
         }
@@ -19,7 +16,7 @@ namespace Foot {
 
         public void PlayKickAnimation() {
             if (_animator) {
-                Animator.SetTrigger("kick");
+                Animator.SetTrigger(AnimationProperties.Kick);
             } else {
                 OnBallTouch();
             }

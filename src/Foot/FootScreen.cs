@@ -82,7 +82,7 @@ namespace Foot
 			var totalGoldGot = (int) app.currencies.get(Currencies.OfflineEarnings , 0);
 
 		 // The dialog opens only for 30 or more offline earnings and not during a kick in flight.
-		 if (totalGoldGot >= 30 && !_session.ballThrown) {
+		 if (totalGoldGot >= FootGame.OfflineEarningsThreshold && !_session.ballThrown) {
 				_offlineEarningDialog.gameObject.SetActive (true);
 			}
 		}

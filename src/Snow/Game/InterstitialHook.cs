@@ -59,9 +59,9 @@ namespace Snow.Game
 		private void UpdateConfig()
 		{
 			// Config is reread on every Poi, so remote changes take effect without re-enabling.
-			_pattern.UpdatePattern( Container.app.config.get<string>("interstitial_hook_pattern", "1;2"));
-			_minTime = Container.app.config.get("interstitial_hook_min_time", 10);
-			_maxTime = Container.app.config.get("interstitial_hook_max_time", 180);
+			_pattern.UpdatePattern( Container.app.config.get<string>(Config.SessionPattern, "1;2"));
+			_minTime = Container.app.config.get(Config.MinPoiTime, 10);
+			_maxTime = Container.app.config.get(Config.MaxPoiTime, 180);
 		}
 
 		protected override void OnSessionReady()
