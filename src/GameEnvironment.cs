@@ -124,8 +124,8 @@ public class GameEnvironment : Snow.Core.Object
 
     void BlocksUpdate()
     {
-        float _ballZ = _ball.position.z;
-        float zDist = _nextBlockUpdateZ - _ballZ;
+        float ballZ = _ball.position.z;
+        float zDist = _nextBlockUpdateZ - ballZ;
 
         // True once the ball is more than 100 units past the update mark; one block is added per
         // frame at most.
@@ -164,9 +164,8 @@ public class GameEnvironment : Snow.Core.Object
         var type = GetNextType();
         var next = _blocksPool.GetNext(type);
 
-        // Despite its name, this is the length of the new block, used to advance both spawn and
-        // update marks.
-        float lastBlockLength = next.BlockLength;
+        // The length of the new block, used to advance both spawn and update marks.
+        float nextBlockLength = next.BlockLength;
         var nextBlockPos = Vector3.zero;
         nextBlockPos.z = _nextBlockSpawnZ;
 
@@ -201,12 +200,12 @@ public class GameEnvironment : Snow.Core.Object
             }
         }
 
-        _nextBlockSpawnZ -= lastBlockLength;
+        _nextBlockSpawnZ -= nextBlockLength;
         if (updateZ)
         {
             // Blocks spawned during reset pass false, so only blocks added in play move the update
             // mark forward.
-            _nextBlockUpdateZ += lastBlockLength;
+            _nextBlockUpdateZ += nextBlockLength;
         }
 
         _blocks.Enqueue(next);
@@ -263,17 +262,17 @@ public class GameEnvironment : Snow.Core.Object
     private void NextCloud()
     {
         var cloud = _cloudsPool.ActivateNext();
-        var zOffsetMinValue = _started ? _cloudsMinOffset : _cloudsIdleMinOffset;
-        var zOffsetMaxValue = _started ? _cloudsMaxOffset : _cloudsIdleMaxOffset;
-        // Despite the name, all three axes are randomised between the min and max offsets.
-        var offsetZ = Rand.Vector(zOffsetMinValue, zOffsetMaxValue);
-        var pos = Vector3.zero + offsetZ;
+        var offsetMinValue = _started ? _cloudsMinOffset : _cloudsIdleMinOffset;
+        var offsetMaxValue = _started ? _cloudsMaxOffset : _cloudsIdleMaxOffset;
+        // All three axes are randomised between the min and max offsets.
+        var offset = Rand.Vector(offsetMinValue, offsetMaxValue);
+        var pos = Vector3.zero + offset;
 
         // Clouds follow the ball once one has been assigned at session start; before that they are
         // placed around the origin.
         if (_ball)
         {
-            pos = _ball.position + offsetZ;
+            pos = _ball.position + offset;
         }
 
         pos.y = Mathf.Clamp(pos.y, _cloudsMinY, _cloudsMaxY);

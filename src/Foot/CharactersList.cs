@@ -12,43 +12,43 @@ namespace Foot
 
 		void Awake()
 		{
-			AddBalls();
+			AddCharacters();
 		}
 
 		/// <summary>
 		/// Builds one CharacterItem per Character, sorted by Order and then by the number after the
 		/// first underscore in the id.
 		/// </summary>
-		private void AddBalls ()
+		private void AddCharacters ()
 		{
-			List<Character> ballVirtuals = Virtuals.get<Character>();
-			ballVirtuals.Sort(delegate (Character ballA, Character ballB) {
-				int difference1 = ballA.Order;
-				int difference2 = ballB.Order;
-				if (difference1 != difference2)
+			List<Character> characterVirtuals = Virtuals.get<Character>();
+			characterVirtuals.Sort(delegate (Character characterA, Character characterB) {
+				int keyA = characterA.Order;
+				int keyB = characterB.Order;
+				if (keyA != keyB)
 				{
-					return (difference1 - difference2);
+					return (keyA - keyB);
 				}
 
 				// Ids without an underscore, or with a non-number after it, compare as 0; e.g.
 				// "char_3" sorts before "char_12" since 3 < 12.
-				if (ballA.Id.Contains("_"))
+				if (characterA.Id.Contains("_"))
 				{
-					string[] array1 = ballA.Id.Split('_');
-					int.TryParse(array1[1], out difference1);
+					string[] partsA = characterA.Id.Split('_');
+					int.TryParse(partsA[1], out keyA);
 				}
-				if (ballB.Id.Contains("_"))
+				if (characterB.Id.Contains("_"))
 				{
-					string[] array2 = ballB.Id.Split('_');
-					int.TryParse(array2[1], out difference2);
+					string[] partsB = characterB.Id.Split('_');
+					int.TryParse(partsB[1], out keyB);
 				}
 
-				return (difference1 - difference2);
+				return (keyA - keyB);
 			});
 
-			foreach (Character ballVirtual in ballVirtuals)
+			foreach (Character characterVirtual in characterVirtuals)
 			{
-				AddCharacter(ballVirtual);
+				AddCharacter(characterVirtual);
 			}
 		}
 

@@ -407,26 +407,26 @@ namespace Foot
                 _lastJumpTime = Time.time;
                 _totalJumps++;
 
-                var newMag = Rigidbody.velocity;
+                var jumpForce = Rigidbody.velocity;
                 // Speeds above 1 are normalised so the jump size depends on _force, not on current
                 // speed.
-                if (newMag.sqrMagnitude > 1f)
+                if (jumpForce.sqrMagnitude > 1f)
                 {
-                    newMag.Normalize();
+                    jumpForce.Normalize();
                 }
 
-                newMag.y = 0.5f;
-                newMag *= _force;
+                jumpForce.y = 0.5f;
+                jumpForce *= _force;
 
                 if (_totalJumps > 1)
                 {
                     // Later jumps get weaker: the second is divided by 1.6, the third by 2.4.
-                    newMag /= _totalJumps * 0.8f;
+                    jumpForce /= _totalJumps * 0.8f;
                 }
 
                 _jumpTrail.gameObject.SetActive(true);
 
-                Rigidbody.AddForce(newMag);
+                Rigidbody.AddForce(jumpForce);
 
                 Sound.Play(_popSound);
 

@@ -86,7 +86,7 @@ namespace Foot {
         private Vector3 _highBallLowOffset;
         private float _highBallLowY;
 
-        private Tween test;
+        private Tween _stabilizeTween;
     
         private void Awake() {
             _camera = gameObject.GetComponent<Camera>();
@@ -226,7 +226,7 @@ namespace Foot {
             // Landing is checked before high ball, so if both limits overlap the landing phase
             // wins.
             if (ballPos.y <= _landingPhaseY) {
-                test.Kill();
+                _stabilizeTween.Kill();
                 _inStabilizePhase = false;
                 _landingPhaseLowOffset = _offset;
                 _landingPhaseLowY = ballPos.y;
@@ -235,7 +235,7 @@ namespace Foot {
                 // the next.
                 FollowLandingUpdate();
             } else if (ballPos.y >= _highBallMinY) {
-                test.Kill();
+                _stabilizeTween.Kill();
                 _inStabilizePhase = false;
                 _inHighBallPhase = true;
                 _highBallLowOffset = _offset;

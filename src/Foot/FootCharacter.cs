@@ -46,11 +46,11 @@ namespace Foot {
             
             Character oldCharacter = _character;
             
-            string removeSlot = app.slots.get(Constants.Slots.Character);
+            string slot = app.slots.get(Constants.Slots.Character);
 
             // For "random", an unlocked character is picked again each time this runs, including
             // after every finished session.
-            if (removeSlot.Equals("random", System.StringComparison.OrdinalIgnoreCase)) {
+            if (slot.Equals("random", System.StringComparison.OrdinalIgnoreCase)) {
                 var allCharacters = Virtuals.get<Character>();
 
                 var availableCharacters = new System.Collections.Generic.List<Character>();

@@ -114,43 +114,41 @@ public static class DialogExtensions
     {
         rect.DOKill();
         float min_x = 0;
-        float min_y = 1f;
-        float max_x = 1.2f;
+        float max_x = 1f;
+        float min_y = 1.2f;
         float max_y = 1.2f;
 
         if (pos == OffscreenPositions.Top)//top offscreen
         {
             min_x = 0;
-            min_y = 1f;
-            max_x = 1.2f;
+            max_x = 1f;
+            min_y = 1.2f;
             max_y = 1.2f;
         }
         else if (pos == OffscreenPositions.Bottom)
         {
             min_x = 0;
-            min_y = 1f;
-            max_x = -1.2f;
+            max_x = 1f;
+            min_y = -1.2f;
             max_y = -1.2f;
         }
         else if (pos == OffscreenPositions.Left)
         {
             min_x = -1.5f;
-            min_y = -1.5f;
-            max_x = 0f;
+            max_x = -1.5f;
+            min_y = 0f;
             max_y = 1f;
         }
         else if (pos == OffscreenPositions.Right) //right offscreen
         {
             min_x = 1.5f;
-            min_y = 1.5f;
-            max_x = 0f;
+            max_x = 1.5f;
+            min_y = 0f;
             max_y = 1f;
         }
 
-        // The x arguments here are min_x and max_x, and the y arguments are min_y and max_y, so
-        // each pair of names does not match the axis it sets.
-        rect.DOAnchorMin(new Vector2(min_x, max_x), duration).SetEase(ease).SetDelay(delay);
-        rect.DOAnchorMax(new Vector2(min_y, max_y), duration).SetEase(ease).SetDelay(delay).onComplete = delegate {
+        rect.DOAnchorMin(new Vector2(min_x, min_y), duration).SetEase(ease).SetDelay(delay);
+        rect.DOAnchorMax(new Vector2(max_x, max_y), duration).SetEase(ease).SetDelay(delay).onComplete = delegate {
                 if (onComplete != null) onComplete();
         };
 
