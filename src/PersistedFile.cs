@@ -15,14 +15,12 @@ public class PersistedFile
 
 	public string getValue( string key, string defaultValue )
 	{
-		var value = _file.Load<string>(key, defaultValue);
-		return value;
+		return _file.Load<string>(key, defaultValue);
 	}
 	
 	public T getValue<T>( string key, T defaultValue )
 	{
-		var value = _file.Load<T>(key, defaultValue);
-		return value;
+		return _file.Load<T>(key, defaultValue);
 	}
 
 	public void Sync()

@@ -204,9 +204,7 @@ namespace Foot {
             float z = Easings.EaseInSine(iz, tz, progress);
 
         
-            Vector3 newOffset = new Vector3(0.0f, y, z);
-        
-            _offset = newOffset;
+            _offset = new Vector3(0.0f, y, z);
 
             // The 0.99 cutoff ends the phase even if clamping or frame steps stop progress just
             // short of 1.
@@ -252,9 +250,7 @@ namespace Foot {
             // Progress runs from 1 at the entry height down to 0 at the ground; entering at y=4
             // with the ball at 2 gives 0.5, halfway to the min offset.
             float progress = Mathf.Clamp(ballPos.y / _landingPhaseLowY, 0.0f, 1.0f);
-            Vector3 followOffset = Vector3.Lerp(_landingPhaseOffsetMin, _landingPhaseLowOffset, progress);
-
-            _offset = followOffset;
+            _offset = Vector3.Lerp(_landingPhaseOffsetMin, _landingPhaseLowOffset, progress);
         
             // Rising back to the landing height hands control to stabilize, which can choose a
             // phase again.
@@ -282,11 +278,7 @@ namespace Foot {
         private void FollowUpdate() {
             // Unity's null check: skips following once the ball is destroyed or cleared by Reset.
             if (_ball) {
-                Vector3 offset = _offset;
-                Vector3 pos = _ball.transform.position + offset;
-                Vector3 newPos = pos;
-            
-                transform.position = newPos;
+                transform.position = _ball.transform.position + _offset;
             
                 transform.LookAt(_ball.transform);
             }

@@ -72,8 +72,7 @@ namespace Foot {
                 // again.
                 app.saveFile.SetValue(LastFreeUpgradeClaimTime, ticks);
                 
-                var key = FreeUpgradeKey;
-                _footApp.upgrades.Increase(key);
+                _footApp.upgrades.Increase(FreeUpgradeKey);
 
                 string[] upgrades = {
                     "speed", "strength", "bounciness", "offline_earnings"
@@ -218,8 +217,7 @@ namespace Foot {
         }
 
         public int GetUpgrade(string upgrade) {
-            var level = _footApp.upgrades.get(upgrade, 1);
-            return level;
+            return _footApp.upgrades.get(upgrade, 1);
         }
 
         private const int BaseUpgradePrice = 200;

@@ -430,13 +430,11 @@ namespace Foot
 		/// </summary>
 		Vector3 GetBMarkPos()
 		{
-			Vector3 v3;
 			float x , y , z;
 			x = PlayerPrefs.GetFloat ("bMarkX");
 			y = PlayerPrefs.GetFloat("bMarkY");
 			z = PlayerPrefs.GetFloat("bMarkZ");
-			v3 = new Vector3 (x , y , z);
-			return v3;
+			return new Vector3 (x , y , z);
 		}
 		protected override void onSessionPause() {} 
 		protected override void onSessionResume() {} 

@@ -97,8 +97,8 @@ namespace Foot
 			{
 				float distance = _session.Distance;
 				_distanceText.text = string.Format("{0:0.}M", distance);
-				_distanceSlider.value = (float) distance;
-				_currentDistanceSlider.value = (float) distance;
+				_distanceSlider.value = distance;
+				_currentDistanceSlider.value = distance;
 			}
 		}
 
@@ -132,7 +132,7 @@ namespace Foot
 			_distanceSlider.value = 0;
 			_currentDistanceSlider.value = 0;
 			int bestDistance = (int) app.stats.get(Constants.Stats.BestDistance,0);
-			_bestDistanceSlider.value = (float) bestDistance;
+			_bestDistanceSlider.value = bestDistance;
 			_bestDistanceText.text = string.Format("{0}M", bestDistance);
 		}
 		
@@ -216,7 +216,6 @@ namespace Foot
 			yield return new WaitForSeconds(0.125f * timeMultiplier);
 			_cashCollect.gameObject.SetActive(false);
 
-			string format = "{0}";
 			int iterations = 0;
 			// Step n adds 0.25% of the difference times n, so the count speeds up; for 10,000 it
 			// adds 25, 50, 75 and lands in about 28 ticks.

@@ -30,11 +30,8 @@ namespace Foot
 		/// </summary>
 		public void Enter()
 		{
-			Vector2 pivot = Vector2.zero;
-            pivot.y = 0;
-
             // Anchored position is zeroed so the anchors alone decide where the dialog sits.
-            _rect.anchoredPosition = pivot;
+            _rect.anchoredPosition = Vector2.zero;
 
 
             _rect.anchorMin = new Vector2(0f, 1.2f);

@@ -39,8 +39,7 @@ namespace Snow.Services
 
 		public bool ShouldShow()
 		{
-			bool shouldShow = _currPings >= _frequencies[_currIndex];
-			return shouldShow;
+			return _currPings >= _frequencies[_currIndex];
 		}
 
 		public void ResetPings()

@@ -83,7 +83,7 @@ public class RemoteConfigurator : Service
                             break;
 
                         case RemoteVariable.VarType.String:
-                            tempConfig.put(iv.Name, (string)value);
+                            tempConfig.put(iv.Name, value);
                             defaults.Add(iv.Name, value);
                             break;
                         }
@@ -108,7 +108,7 @@ public class RemoteConfigurator : Service
                 try
                 {
                         //Firebase returns a configvalue, which contains a value and source. Chaos knows why.
-                        string value = (string)FirebaseRemoteConfig.GetValue(iv.Name, null).StringValue;
+                        string value = FirebaseRemoteConfig.GetValue(iv.Name, null).StringValue;
 
                         //Decode
                         switch(iv.Type)
@@ -129,7 +129,7 @@ public class RemoteConfigurator : Service
                             break;
 
                         case RemoteVariable.VarType.String:
-                            tempConfig.put(iv.Name, (string)value);
+                            tempConfig.put(iv.Name, value);
                             break;
                         }
 

@@ -23,10 +23,8 @@ public static class DialogExtensions
     {
         // Earlier tweens are killed so a new slide does not fight one still running.
         rect.DOKill();
-        Vector2 pivot = Vector2.zero;
-
         // Anchored position is zeroed so the rect follows its anchors alone while they move.
-        rect.anchoredPosition = pivot;
+        rect.anchoredPosition = Vector2.zero;
 
         float min_x = 0;
         float max_x = 0;

@@ -11,15 +11,13 @@ namespace Snow.Utils
 		public static DateTime startOfDay {
 			get {
 				var curr = current;
-				var start = new DateTime(curr.Year, curr.Month, curr.Day, 0, 0, 0);
-				return start;
+				return new DateTime(curr.Year, curr.Month, curr.Day, 0, 0, 0);
 			}
 		}
 		
 		public static TimeSpan timeSince(DateTime time)
 		{
-			var span = TimeSpan.FromTicks(current.Ticks - time.Ticks);
-			return span;
+			return TimeSpan.FromTicks(current.Ticks - time.Ticks);
 		}
 		
 		/// <summary>
