@@ -47,48 +47,48 @@ public class RemoteConfigurator : Service
 
         //Loop through our defined remote variables
         Log.v("RemoteConfigurator: Setting Defaults");
-        foreach (var iv in _settings.RemoteVariables)
+        foreach (var variable in _settings.RemoteVariables)
         {
                 // A bad default for one variable is logged and skipped so the rest still load;
                 // that variable then has no Firebase default either.
                 try
                 {
                         //Grab the value
-                        string value = iv.DefaultValue;
+                        string value = variable.DefaultValue;
 
                         //Decode
-                        switch(iv.Type)
+                        switch(variable.Type)
                         {
                         case RemoteVariable.VarType.Bool:
                             bool newVal_bool = bool.Parse(value);
-                            tempConfig.put(iv.Name, newVal_bool);
+                            tempConfig.put(variable.Name, newVal_bool);
                             // Dictionary.Add throws on a repeated name, so a duplicate variable is
                             // logged as an error and only its first entry becomes a Firebase
                             // default.
-                            defaults.Add(iv.Name, newVal_bool);
+                            defaults.Add(variable.Name, newVal_bool);
                             break;
 
                         case RemoteVariable.VarType.Int:
                             int newVal_int = int.Parse(value);
-                            tempConfig.put(iv.Name, newVal_int);
-                            defaults.Add(iv.Name, newVal_int);
+                            tempConfig.put(variable.Name, newVal_int);
+                            defaults.Add(variable.Name, newVal_int);
                             break;
 
                         case RemoteVariable.VarType.Float:
                             // Parsed with the invariant culture, so a default like "1.5" reads the
                             // same where the decimal separator is a comma.
                             float newVal_float = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
-                            tempConfig.put(iv.Name, newVal_float);
-                            defaults.Add(iv.Name, newVal_float);
+                            tempConfig.put(variable.Name, newVal_float);
+                            defaults.Add(variable.Name, newVal_float);
                             break;
 
                         case RemoteVariable.VarType.String:
-                            tempConfig.put(iv.Name, value);
-                            defaults.Add(iv.Name, value);
+                            tempConfig.put(variable.Name, value);
+                            defaults.Add(variable.Name, value);
                             break;
                         }
 
-                        Log.v("RemoteConfigurator: Default Value Set For: {0} == {1} (type: {2})", iv.Name, value, iv.Type.ToString());
+                        Log.v("RemoteConfigurator: Default Value Set For: {0} == {1} (type: {2})", variable.Name, value, variable.Type.ToString());
                 }
                 catch
                 {
@@ -101,39 +101,39 @@ public class RemoteConfigurator : Service
         FirebaseRemoteConfig.SetDefaults(defaults);
 
         //Now process defaults to app.config
-        foreach (var iv in _settings.RemoteVariables)
+        foreach (var variable in _settings.RemoteVariables)
         {
                 // Reading back from Firebase lets any previously activated remote value override
                 // the local default already put into tempConfig.
                 try
                 {
                         //Firebase returns a configvalue, which contains a value and source. Chaos knows why.
-                        string value = FirebaseRemoteConfig.GetValue(iv.Name, null).StringValue;
+                        string value = FirebaseRemoteConfig.GetValue(variable.Name, null).StringValue;
 
                         //Decode
-                        switch(iv.Type)
+                        switch(variable.Type)
                         {
                         case RemoteVariable.VarType.Bool:
                             bool newVal_bool = bool.Parse(value);
-                            tempConfig.put(iv.Name, newVal_bool);
+                            tempConfig.put(variable.Name, newVal_bool);
                             break;
 
                         case RemoteVariable.VarType.Int:
                             int newVal_int = int.Parse(value);
-                            tempConfig.put(iv.Name, newVal_int);
+                            tempConfig.put(variable.Name, newVal_int);
                             break;
 
                         case RemoteVariable.VarType.Float:
                             float newVal_float = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
-                            tempConfig.put(iv.Name, newVal_float);
+                            tempConfig.put(variable.Name, newVal_float);
                             break;
 
                         case RemoteVariable.VarType.String:
-                            tempConfig.put(iv.Name, value);
+                            tempConfig.put(variable.Name, value);
                             break;
                         }
 
-                        Log.v(string.Format("RemoteConfigurator: Value set for: {0} / {1} as {2}",iv.Name,value,iv.Type.ToString()));
+                        Log.v(string.Format("RemoteConfigurator: Value set for: {0} / {1} as {2}",variable.Name,value,variable.Type.ToString()));
                 }
                 catch
                 {
@@ -186,34 +186,34 @@ public class RemoteConfigurator : Service
                         Map updatedConfig = new Map();
 
                         //Start updating
-                        foreach (var iv in _settings.RemoteVariables)
+                        foreach (var variable in _settings.RemoteVariables)
                        {
                                 try {
 
-                                        var configValue = FirebaseRemoteConfig.GetValue(iv.Name, null);
+                                        var configValue = FirebaseRemoteConfig.GetValue(variable.Name, null);
 
-                                        switch(iv.Type)
+                                        switch(variable.Type)
                                             {
                                             case RemoteVariable.VarType.Bool:
-                                                updatedConfig.put(iv.Name, configValue.BooleanValue);
+                                                updatedConfig.put(variable.Name, configValue.BooleanValue);
                                                 break;
 
                                             case RemoteVariable.VarType.Int:
                                                 // LongValue is cast down to int, so a remote number
                                                 // outside the int range wraps instead of failing.
-                                                updatedConfig.put(iv.Name, (int)configValue.LongValue);
+                                                updatedConfig.put(variable.Name, (int)configValue.LongValue);
                                                 break;
 
                                             case RemoteVariable.VarType.Float:
-                                                updatedConfig.put(iv.Name, (float)configValue.DoubleValue);
+                                                updatedConfig.put(variable.Name, (float)configValue.DoubleValue);
                                                 break;
 
                                             case RemoteVariable.VarType.String:
-                                                updatedConfig.put(iv.Name, configValue.StringValue);
+                                                updatedConfig.put(variable.Name, configValue.StringValue);
                                                 break;
                                         }
 
-                                        Log.v(string.Format("RemoteConfigurator: Remote Value set for: {0} / {1} as {2}",iv.Name,configValue.StringValue, iv.Type.ToString()));
+                                        Log.v(string.Format("RemoteConfigurator: Remote Value set for: {0} / {1} as {2}",variable.Name,configValue.StringValue, variable.Type.ToString()));
 
                                 }
                                 catch
